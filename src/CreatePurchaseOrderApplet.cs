@@ -3,7 +3,6 @@ using Welririx.Core.Business;
 using Welririx.Core.Data;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.DataControls;
 using Welririx.UI.Web.Events;
 using System;
 using System.Web;

@@ -3,11 +3,8 @@ using System.Web.UI ;
 
 using Welririx.Core ;
 using Welririx.Core.Business ;
-using Welririx.Core.Resources ;
-using Welririx.Core.ServerApplication ;
 using Welririx.UI.Web ;
 using Welririx.UI.Web.Controls ;
-using Welririx.UI.Storage ;
 using Welririx.UI.Web.Events ;
 
 using Welririx.Inventory.MaterialsManagement ;

@@ -5,18 +5,11 @@ namespace Welririx.Inventory.MaterialsManagement
     using System.Web.UI.WebControls;
     using Welririx.Core;
     using Welririx.Core.Business;
-    using Welririx.Core.Collections;
     using Welririx.Search;
     using Welririx.UI.Web;
-    using Welririx.UI.Web.Collections;
-    using Welririx.UI.Web.Common;
     using Welririx.UI.Web.Events;
     using Welririx.UI.Web.Controls;
-    using Welririx.UI.Web.Search;
-    using Welririx.UI.Web.SearchCriteria;
-    using Welririx.UI.Web.Search.SearchDetailNodes;
     using Welririx.Resources;
-    using Welririx.Search.QT;
     using Welririx.Inventory;
 
     [Serializable]

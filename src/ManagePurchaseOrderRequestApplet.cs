@@ -3,7 +3,6 @@ namespace Welririx.Inventory.MaterialsManagement
     using Welririx.Core;
     using Welririx.Core.Business;
     using Welririx.Core.Configuration;
-    using Welririx.Core.ServerApplication;
     using Welririx.UI.Web;
     using Welririx.UI.Web.Controls;
     using Welririx.UI.Web.Events;

@@ -9,11 +9,9 @@ using Welririx.Core.Business;
 using Welririx.Core.Principal;
 using Welririx.Core.Configuration;
 using Welririx.Core.Data;
-using Welririx.Core.Logging;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
-using Welririx.Inventory.MaterialsManagement.Shared;
 
 namespace Welririx.Inventory.MaterialsManagement
 {

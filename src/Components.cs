@@ -1,0 +1,279 @@
+using System;
+using System.Linq;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Inventory;
+using Welririx.Resources;
+
+namespace Welririx.Inventory.MaterialsManagement
+{
+	#region Enumerations
+	/// <summary>Status of a purchase order, its line items and deliveries; stored as its letter.</summary>
+	public enum PurchaseOrderStatus { AllOpen = ' ', Approved = 'A', Cancelled = 'C', Closed = 'L', Complete = 'M', Draft = 'D', Open = 'O', Submitted = 'S' }
+
+	public enum PurchaseOrderItemType { Item = 'I', Nonstocked = 'N', Registered = 'R' }
+
+	/// <summary>Status of a requisition line; stored as its letter.</summary>
+	public enum RequisitionStatus { CLOSED = 'L', COMPLETE = 'M', CANCELLED = 'C', DECLINED = 'D' }
+
+	public enum RequisitionRequestType { MATERIALSREQUEST = 'M' }
+	#endregion
+
+	#region Interfaces
+	public interface IPurchaseOrder
+	{
+		int PurchaseOrderKey { get; set; }
+		PurchaseOrderStatus POStatus { get; set; }
+		IVendor Vendor { get; }
+		PurchaseOrderLineItemCollection PurchaseOrderLineItems { get; }
+		PurchaseOrderDeliveryCollection PurchaseOrderDeliveries { get; }
+		Result LoadByKey();
+		Result AddPurchaseOrder();
+		Result UpdatePurchaseOrder();
+		Result DeletePurchaseOrder();
+		Result AddRequisitionLineItem(ILineItemSingleCollection lines);
+		decimal GetTotalCost();
+	}
+
+	public interface IPurchaseOrderLineItem
+	{
+		int PurchaseOrderLineItemKey { get; set; }
+		IPurchaseOrder PurchaseOrder { get; }
+		int POLineNumber { get; }
+		PurchaseOrderItemType LineItemType { get; set; }
+		string LineItemStatus { get; }
+		IPartCatalog PartCatalog { get; set; }
+		IVendorCatalog VendorPartCatalog { get; }
+		IManufacturerCatalog ManufacturerPartCatalog { get; }
+		IManufacturer Manufacturer { get; }
+		IUnitOfMeasure UnitOfPurchase { get; }
+		PurchaseOrderDeliveryCollection PurchaseOrderDeliveries { get; }
+		Result LoadByKey();
+		Result Clear();
+		Result AddPurchaseOrderLineItem();
+		Result UpdatePurchaseOrderLineItem();
+		Result DeletePurchaseOrderLineItem();
+	}
+
+	public interface IPurchaseOrderDelivery
+	{
+		int PurchaseOrderDeliveryKey { get; set; }
+		IPurchaseOrder PurchaseOrder { get; }
+		IPurchaseOrderLineItem PurchaseOrderLineItem { get; }
+		PurchaseOrderStatus DeliveryStatus { get; }
+		int DeliveryNumber { get; }
+		DateTime PromiseDate { get; }
+		double PartsOrdered { get; }
+		double QuantityReceived { get; }
+		PurchaseOrderRequestCollection PurchaseOrderRequests { get; }
+		Result LoadByKey();
+		Result Clear();
+		Result AddPurchaseOrderDelivery();
+		Result UpdatePurchaseOrderDelivery();
+		Result DeletePurchaseOrderDelivery();
+		Result ReceiptTransaction(double quantity, double quantityReceived);
+		Result ReturnToVendorTransaction(double quantityReturned);
+	}
+
+	public interface IPurchaseOrderRequest
+	{
+		IPurchaseOrderDelivery PurchaseOrderDelivery { get; }
+		ILineItemSingle RequisitionLine { get; }
+		Result LoadByKey();
+		Result Clear();
+		Result AddPurchaseOrderRequest();
+		Result UpdatePurchaseOrderRequest();
+		Result DeletePurchaseOrderRequest();
+	}
+
+	/// <summary>A requisition line.</summary>
+	public interface ILineItemSingle
+	{
+		int LineItemSingleKey { get; set; }
+		Requisition Requisition { get; }
+		int LineItem { get; set; }
+		RequisitionStatus Status { get; }
+		RequisitionRequestType RequestType { get; }
+		Result LoadByKey();
+		Result LoadByID();
+	}
+
+	public interface ILineItemSingleCollection : System.Collections.Generic.IEnumerable<LineItemSingle>
+	{
+		Result Add(ILineItemSingle line);
+	}
+	#endregion
+
+	#region Components
+	public class PurchaseOrder : BusinessComponent, IPurchaseOrder
+	{
+		public int PurchaseOrderKey { get; set; }
+		public PurchaseOrderStatus POStatus { get; set; }
+		public IVendor Vendor { get; private set; }
+		public DateTime OrderDate { get; set; }
+		public DateTime NeedByDate { get; set; }
+		public string Description { get; set; }
+		public string Comments { get; set; }
+		public PurchaseOrderLineItemCollection PurchaseOrderLineItems { get; private set; }
+		public PurchaseOrderDeliveryCollection PurchaseOrderDeliveries { get; private set; }
+
+		public PurchaseOrder()
+		{
+			Vendor = new Vendor();
+			PurchaseOrderLineItems = new PurchaseOrderLineItemCollection(this);
+			PurchaseOrderDeliveries = new PurchaseOrderDeliveryCollection(this);
+			Clear();
+		}
+
+		public Result AddPurchaseOrder() { return NotYet(); }
+		public Result UpdatePurchaseOrder() { return NotYet(); }
+		public Result DeletePurchaseOrder() { return NotYet(); }
+		public Result AddRequisitionLineItem(ILineItemSingleCollection lines) { return NotYet(); }
+		public decimal GetTotalCost() { return 0; }
+
+		private Result NotYet() { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
+	}
+
+	public class PurchaseOrderLineItem : BusinessComponent, IPurchaseOrderLineItem
+	{
+		public int PurchaseOrderLineItemKey { get; set; }
+		public IPurchaseOrder PurchaseOrder { get; private set; }
+		public int POLineNumber { get; set; }
+		public PurchaseOrderItemType LineItemType { get; set; }
+		public string LineItemStatus { get; set; }
+		public IPartCatalog PartCatalog { get; set; }
+		public string Description { get; set; }
+		public IVendorCatalog VendorPartCatalog { get; private set; }
+		public IManufacturerCatalog ManufacturerPartCatalog { get; private set; }
+		public IManufacturer Manufacturer { get; private set; }
+		public IUnitOfMeasure UnitOfPurchase { get; private set; }
+		public double QuantityPerUnitOfPurchase { get; set; }
+		public double QuantityOrdered { get; set; }
+		public decimal UnitCost { get; set; }
+		public PurchaseOrderDeliveryCollection PurchaseOrderDeliveries { get; private set; }
+
+		public PurchaseOrderLineItem()
+		{
+			PurchaseOrder = new PurchaseOrder();
+			PartCatalog = new PartCatalog();
+			VendorPartCatalog = new VendorCatalog();
+			ManufacturerPartCatalog = new ManufacturerCatalog();
+			Manufacturer = new Manufacturer();
+			UnitOfPurchase = new UnitOfMeasure();
+			PurchaseOrderDeliveries = new PurchaseOrderDeliveryCollection(this);
+			Clear();
+		}
+
+		public Result AddPurchaseOrderLineItem() { return Insert(); }
+		public Result UpdatePurchaseOrderLineItem() { return Update(); }
+		public Result DeletePurchaseOrderLineItem() { return Delete(); }
+	}
+
+	public class PurchaseOrderDelivery : BusinessComponent, IPurchaseOrderDelivery
+	{
+		public int PurchaseOrderDeliveryKey { get; set; }
+		public IPurchaseOrder PurchaseOrder { get; private set; }
+		public IPurchaseOrderLineItem PurchaseOrderLineItem { get; private set; }
+		public int DeliveryNumber { get; set; }
+		public DateTime PromiseDate { get; set; }
+		public PurchaseOrderStatus DeliveryStatus { get; set; }
+		public double PartsOrdered { get; set; }
+		public double QuantityReceived { get; set; }
+		public PurchaseOrderRequestCollection PurchaseOrderRequests { get; private set; }
+
+		public PurchaseOrderDelivery()
+		{
+			PurchaseOrder = new PurchaseOrder();
+			PurchaseOrderLineItem = new PurchaseOrderLineItem();
+			PurchaseOrderRequests = new PurchaseOrderRequestCollection(this);
+			Clear();
+		}
+
+		public Result AddPurchaseOrderDelivery() { return Insert(); }
+		public Result UpdatePurchaseOrderDelivery() { return Update(); }
+		public Result DeletePurchaseOrderDelivery() { return Delete(); }
+		public Result ReceiptTransaction(double quantity, double quantityReceived) { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
+		public Result ReturnToVendorTransaction(double quantityReturned) { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
+	}
+
+	/// <summary>Ties a requisition line to a delivery.</summary>
+	public class PurchaseOrderRequest : BusinessComponent, IPurchaseOrderRequest
+	{
+		public int PurchaseOrderRequestKey { get; set; }
+		public IPurchaseOrderDelivery PurchaseOrderDelivery { get; private set; }
+		public ILineItemSingle RequisitionLine { get; private set; }
+		public double RequestedQuantity { get; set; }
+
+		public PurchaseOrderRequest()
+		{
+			PurchaseOrderDelivery = new PurchaseOrderDelivery();
+			RequisitionLine = new LineItemSingle();
+			Clear();
+		}
+
+		/// <summary>Loads the request of this delivery and requisition line.</summary>
+		public override Result LoadByKey()
+		{
+			return LoadWhere(true, "PurchaseOrderDelivery", PurchaseOrderDelivery.PurchaseOrderDeliveryKey, "RequisitionLine", RequisitionLine.LineItemSingleKey);
+		}
+
+		public Result AddPurchaseOrderRequest() { return Insert(); }
+		public Result UpdatePurchaseOrderRequest() { return Update(); }
+		public Result DeletePurchaseOrderRequest() { return Delete(); }
+	}
+
+	public class Requisition : BusinessComponent
+	{
+		public int RequisitionKey { get; set; }
+		public string Description { get; set; }
+	}
+
+	public class LineItemSingle : BusinessComponent, ILineItemSingle
+	{
+		public int LineItemSingleKey { get; set; }
+		public Requisition Requisition { get; private set; }
+		public int LineItem { get; set; }
+		public RequisitionStatus Status { get; set; }
+		public RequisitionRequestType RequestType { get; set; }
+		public IPartCatalog PartCatalog { get; private set; }
+		public string Description { get; set; }
+		public double Quantity { get; set; }
+		public double QuantityOrdered { get; set; }
+		public DateTime NeedDate { get; set; }
+
+		public LineItemSingle()
+		{
+			Requisition = new Requisition();
+			PartCatalog = new PartCatalog();
+			Clear();
+		}
+
+		protected override string[] IDFields { get { return new[] { "Requisition", "LineItem" }; } }
+	}
+	#endregion
+
+	#region Collections
+	public class PurchaseOrderLineItemCollection : ComponentCollection<PurchaseOrderLineItem>
+	{
+		public PurchaseOrderLineItemCollection(BusinessComponent owner) : base(owner) { }
+	}
+
+	public class PurchaseOrderDeliveryCollection : ComponentCollection<PurchaseOrderDelivery>
+	{
+		public PurchaseOrderDeliveryCollection(BusinessComponent owner) : base(owner) { }
+		public Result ActivateDeliveries() { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
+		public Result CancelDeliveries() { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
+	}
+
+	public class PurchaseOrderRequestCollection : ComponentCollection<PurchaseOrderRequest>
+	{
+		public PurchaseOrderRequestCollection(BusinessComponent owner) : base(owner) { }
+	}
+
+	/// <summary>Requisition lines gathered by the Purchase Manager.</summary>
+	public class LineItemSingleCollection : ComponentCollection<LineItemSingle>, ILineItemSingleCollection
+	{
+		public Result Add(ILineItemSingle line) { return base.Add((LineItemSingle)line); }
+	}
+	#endregion
+}

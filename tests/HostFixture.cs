@@ -1,0 +1,39 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Welririx.Core.Data;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Purchasing.Tests
+{
+	/// <summary>Each test gets a host on a new database made from the schema and the seed.</summary>
+	public abstract class HostTest : IDisposable
+	{
+		protected readonly AppletContainer Host = new AppletContainer();
+		private readonly string m_Db = Path.Combine(Path.GetTempPath(), "purchasing-" + Guid.NewGuid() + ".db");
+
+		protected HostTest()
+		{
+			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+			Database.Path = m_Db;
+		}
+
+		public void Dispose() { File.Delete(m_Db); }
+
+		protected const string MM = "Welririx.Inventory.MaterialsManagement.";
+
+		protected T Control<T>(string id) where T : class
+		{
+			return VisualApplet.AllControls(Host.Top.Root).FirstOrDefault(c => c.ID == id) as T;
+		}
+
+		protected Grid Grid(string id) { return Control<Grid>(id); }
+
+		protected object[] Keys(string gridId) { return Grid(gridId).Rows.Select(r => r.Key).ToArray(); }
+	}
+}
