@@ -125,11 +125,62 @@ namespace Welririx.Inventory.MaterialsManagement
 			Clear();
 		}
 
-		public Result AddPurchaseOrder() { return NotYet(); }
+		/// <summary>Stores a new order for the vendor whose number is set, dated today.</summary>
+		public Result AddPurchaseOrder()
+		{
+			Result res = Result.Success;
+			res += Vendor.LoadByID();
+			if (res.IsNoDataFound)
+				return new Result(this, 0, ResultSeverity.Error, "Unknown vendor " + Vendor.VendorNumber + ".");
+			if (OrderDate == DateTime.MinValue) OrderDate = DateTime.Today;
+			res += Insert();
+			return res;
+		}
+
 		public Result UpdatePurchaseOrder() { return NotYet(); }
 		public Result DeletePurchaseOrder() { return NotYet(); }
-		public Result AddRequisitionLineItem(ILineItemSingleCollection lines) { return NotYet(); }
-		public decimal GetTotalCost() { return 0; }
+
+		/// <summary>
+		/// Puts each requisition line's quantity still to order on this order: a line item with the
+		/// line's part, a delivery of that quantity, and a request tying the delivery to the line.
+		/// The requisition line's ordered quantity rises by that quantity.
+		/// </summary>
+		public Result AddRequisitionLineItem(ILineItemSingleCollection lines)
+		{
+			Result res = Result.Success;
+			int lineNumber = PurchaseOrderLineItems.Select(l => l.POLineNumber).DefaultIfEmpty(0).Max();
+			foreach (LineItemSingle line in lines)
+			{
+				double quantity = line.Quantity - line.QuantityOrdered;
+				if (quantity <= 0) continue;
+
+				var item = new PurchaseOrderLineItem { POLineNumber = ++lineNumber, LineItemType = PurchaseOrderItemType.Item,
+					LineItemStatus = PurchaseOrderStatus.Open.ToString(), PartCatalog = line.PartCatalog, Description = line.Description, QuantityOrdered = quantity };
+				item.PurchaseOrder.PurchaseOrderKey = PurchaseOrderKey;
+				item.UnitOfPurchase.Code = line.PartCatalog.StockUnitOfMeasure.Code;
+				res += item.AddPurchaseOrderLineItem();
+
+				var delivery = new PurchaseOrderDelivery { DeliveryNumber = 1, DeliveryStatus = PurchaseOrderStatus.Draft, PartsOrdered = quantity, PromiseDate = line.NeedDate };
+				delivery.PurchaseOrder.PurchaseOrderKey = PurchaseOrderKey;
+				delivery.PurchaseOrderLineItem.PurchaseOrderLineItemKey = item.PurchaseOrderLineItemKey;
+				res += delivery.AddPurchaseOrderDelivery();
+
+				var request = new PurchaseOrderRequest { RequestedQuantity = quantity };
+				request.PurchaseOrderDelivery.PurchaseOrderDeliveryKey = delivery.PurchaseOrderDeliveryKey;
+				request.RequisitionLine.LineItemSingleKey = line.LineItemSingleKey;
+				res += request.AddPurchaseOrderRequest();
+
+				line.QuantityOrdered += quantity;
+				res += line.UpdateQuantityOrdered();
+			}
+			return res + PurchaseOrderLineItems.Load();
+		}
+
+		/// <summary>The sum over the line items of unit cost times quantity ordered.</summary>
+		public decimal GetTotalCost()
+		{
+			return PurchaseOrderLineItems.Sum(l => l.UnitCost * (decimal)l.QuantityOrdered);
+		}
 
 		private Result NotYet() { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
 	}
@@ -249,6 +300,8 @@ namespace Welririx.Inventory.MaterialsManagement
 		}
 
 		protected override string[] IDFields { get { return new[] { "Requisition", "LineItem" }; } }
+
+		internal Result UpdateQuantityOrdered() { return Update(); }
 	}
 	#endregion
 

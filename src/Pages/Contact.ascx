@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:GroupBox id="GroupBox123" runat="server" />

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:EditBox id="ebComments" runat="server" DataField="PurchaseOrder.Comments" />
