@@ -138,7 +138,13 @@ namespace Welririx.Inventory.MaterialsManagement
 		}
 
 		public Result UpdatePurchaseOrder() { return NotYet(); }
-		public Result DeletePurchaseOrder() { return NotYet(); }
+		/// <summary>Deletes the loaded order; one with line items is refused with code 9013999.</summary>
+		public Result DeletePurchaseOrder()
+		{
+			if (PurchaseOrderLineItems.Count > 0)
+				return new Result(this, 9013999, ResultSeverity.Error, "Purchase order " + PurchaseOrderKey + " has line items.");
+			return Delete();
+		}
 
 		/// <summary>
 		/// Puts each requisition line's quantity still to order on this order: a line item with the

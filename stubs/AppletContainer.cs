@@ -204,6 +204,8 @@ namespace Welririx.UI.Web
 		{
 			var words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Cast<Match>().Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
 			if (words.Count == 0) return "";
+			Messages.Clear();
+			LastResult = null;
 			object[] rest = words.Skip(1).Select(Typed).ToArray();
 			try
 			{

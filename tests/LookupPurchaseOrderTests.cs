@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using Welririx.Inventory.MaterialsManagement;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Purchasing.Tests
+{
+	public class LookupPurchaseOrderTests : HostTest
+	{
+		private static int Order(string vendor, PurchaseOrderStatus status, string needBy, bool withLine = false)
+		{
+			var po = new PurchaseOrder { POStatus = status, NeedByDate = DateTime.Parse(needBy) };
+			po.Vendor.VendorNumber = vendor;
+			po.AddPurchaseOrder();
+			if (withLine)
+			{
+				var line = new PurchaseOrderLineItem();
+				line.PurchaseOrder.PurchaseOrderKey = po.PurchaseOrderKey;
+				line.AddPurchaseOrderLineItem();
+			}
+			return po.PurchaseOrderKey;
+		}
+
+		private object[] Search(string controlId, string text)
+		{
+			Host.Set(controlId, text);
+			Host.Click("PerformSearch");
+			Host.Set(controlId, controlId.StartsWith("SearchCombo") ? " " : "");
+			return Keys("gdPurchaseOrderResults");
+		}
+
+		[Fact]
+		public void StatusListAndEachCriterionFilterTheOrders()
+		{
+			Order("V100", PurchaseOrderStatus.Open, "2026-03-01");
+			Order("V200", PurchaseOrderStatus.Draft, "2026-05-01");
+			Host.Open(MM + "LookupPurchaseOrderApplet");
+			var status = Control<DropDownBox>("SearchCombo_ddPurchaseOrderStatus");
+			Assert.Equal("All= ", status.Items[0].Text + "=" + status.Items[0].Value);
+			foreach (string item in new[] { "Approved=A", "Cancelled=C", "Closed=L", "Draft=D", "Open=O", "Submitted=S" })
+				Assert.Contains(item, status.Items.Select(i => i.Text + "=" + i.Value));
+
+			Assert.Equal(new object[] { 2, 3 }, Search("SearchCombo_ddPurchaseOrderStatus", " "));
+			Assert.Equal(new object[] { 3 }, Search("SearchCombo_ddPurchaseOrderStatus", "D"));
+			Assert.Equal(new object[] { 3 }, Search("SearchEdit_ebPurchaseOrder", "3"));
+			Assert.Equal(new object[] { 2 }, Search("ebVendor", "V100"));
+			Assert.Equal(new object[] { 3 }, Search("ebNeedByFrom", "2026-04-01"));
+			Assert.Equal(new object[] { 2 }, Search("ebNeedByTo", "2026-04-01"));
+		}
+
+		[Fact]
+		public void PopupIsNarrowedToTheTypedOrderAndReturnsTheChosenKey()
+		{
+			Order("V100", PurchaseOrderStatus.Open, "2026-03-01");
+			Order("V200", PurchaseOrderStatus.Draft, "2026-05-01");
+			Host.Open(MM + "LookupPurchaseOrderApplet");
+			Host.Click("OnClickPurchaseOrderPopup");
+			Assert.Equal(new object[] { 2, 3 }, Keys("gdPurchaseOrders"));
+			Host.Click("OnOK");
+			Assert.Equal("", Control<EditBox>("SearchEdit_ebPurchaseOrder").Text);
+
+			Host.Set("SearchEdit_ebPurchaseOrder", "3");
+			Host.Click("OnClickPurchaseOrderPopup");
+			Assert.Equal("Purchase Order", Host.Top.Title);
+			Assert.Equal("3", Control<EditBox>("SearchEdit_ebPurchaseOrderKey").Text);
+			Assert.Equal(new object[] { 3 }, Keys("gdPurchaseOrders"));
+			Host.Select("gdPurchaseOrders", 1);
+			Host.Click("OnOK");
+			Assert.Equal("3", Control<EditBox>("SearchEdit_ebPurchaseOrder").Text);
+			Assert.Contains("CmdSetFocus ebPurchaseOrder", Host.Messages);
+
+			Host.Click("OnVendorPopup");
+			Assert.Equal("Welririx.Resources.VendorPopupApplet", Host.Top.Moniker);
+			Host.Close("V200");
+			Assert.Equal("V200", Control<EditBox>("ebVendor").Text);
+		}
+
+		[Fact]
+		public void DeleteAsksFirstAndRefusesAnOrderWithLineItems()
+		{
+			Order("V100", PurchaseOrderStatus.Open, "2026-03-01");
+			Order("V200", PurchaseOrderStatus.Draft, "2026-05-01", withLine: true);
+			Host.Open(MM + "LookupPurchaseOrderApplet");
+			Host.Click("PerformSearch");
+			Host.Click("OnClickDeletePurchaseOrder");
+			Assert.Contains("Select a purchase order first.", Host.Messages.Single());
+
+			Host.Select("gdPurchaseOrderResults", 1);
+			Host.Click("OnClickDeletePurchaseOrder");
+			Assert.Contains("Delete the selected purchase order?", Host.Messages.Single());
+			Host.Cancel();
+			Assert.Equal(new object[] { 2, 3 }, Keys("gdPurchaseOrderResults"));
+			Host.Click("OnClickDeletePurchaseOrder");
+			Host.Ok();
+			Assert.Equal(new object[] { 3 }, Keys("gdPurchaseOrderResults"));
+
+			Host.Select("gdPurchaseOrderResults", 1);
+			Host.Click("OnClickDeletePurchaseOrder");
+			Host.Ok();
+			Assert.Contains("This purchase order has line items and cannot be deleted.", Host.Messages.Single());
+			Assert.Equal(new object[] { 3 }, Keys("gdPurchaseOrderResults"));
+		}
+	}
+}
