@@ -128,16 +128,28 @@ namespace Welririx.Inventory.MaterialsManagement
 		/// <summary>Stores a new order for the vendor whose number is set, dated today.</summary>
 		public Result AddPurchaseOrder()
 		{
-			Result res = Result.Success;
-			res += Vendor.LoadByID();
-			if (res.IsNoDataFound)
-				return new Result(this, 0, ResultSeverity.Error, "Unknown vendor " + Vendor.VendorNumber + ".");
+			Result res = LoadVendor();
+			if (!res.IsSuccess) return res;
 			if (OrderDate == DateTime.MinValue) OrderDate = DateTime.Today;
 			res += Insert();
 			return res;
 		}
 
-		public Result UpdatePurchaseOrder() { return NotYet(); }
+		/// <summary>Takes the vendor by the number set; an unknown number fails.</summary>
+		private Result LoadVendor()
+		{
+			Result res = Vendor.LoadByID();
+			return res.IsNoDataFound ? new Result(this, 0, ResultSeverity.Error, "Unknown vendor " + Vendor.VendorNumber + ".") : res;
+		}
+
+		/// <summary>Stores the order's fields, the vendor taken by its number.</summary>
+		public Result UpdatePurchaseOrder()
+		{
+			Result res = LoadVendor();
+			if (!res.IsSuccess) return res;
+			res += Update();
+			return res;
+		}
 		/// <summary>Deletes the loaded order; one with line items is refused with code 9013999.</summary>
 		public Result DeletePurchaseOrder()
 		{
@@ -187,8 +199,6 @@ namespace Welririx.Inventory.MaterialsManagement
 		{
 			return PurchaseOrderLineItems.Sum(l => l.UnitCost * (decimal)l.QuantityOrdered);
 		}
-
-		private Result NotYet() { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
 	}
 
 	public class PurchaseOrderLineItem : BusinessComponent, IPurchaseOrderLineItem

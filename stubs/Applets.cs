@@ -24,9 +24,8 @@ namespace Welririx.UI.Web
 
 		public Result AddCommand(Command command)
 		{
-			command.Apply(Window.Root);
 			Window.Container.Log(Window, command.ToString());
-			return Result.Success;
+			return command.Run(Window);
 		}
 	}
 
@@ -198,6 +197,7 @@ namespace Welririx.UI.Web
 					if (ddb != null && ddb.Items.Count == 0 && value is Enum)
 						ddb.Items.AddRange(Enum.GetNames(value.GetType()).Select(n => new DropDownItem(n, n, "")));
 					vc.Value = value is Enum ? Enum.GetName(value.GetType(), value) ?? "" : Converter.CastToString(value);
+					vc.ValidationMessage = null;
 					m_Bound[c] = vc.Value;
 				}
 				Grid grid = c as Grid;

@@ -20,6 +20,8 @@ namespace Welririx.UI.Web.Events
 		/// <summary>Changes what the page shows, where the command does.</summary>
 		internal virtual void Apply(Control root) { }
 
+		internal virtual Result Run(AppletWindow window) { Apply(window.Root); return Result.Success; }
+
 		protected T Find<T>(Control root) where T : class { return VisualApplet.FindIn(root, m_ControlId) as T; }
 
 		public override string ToString() { return GetType().Name + " " + m_ControlId; }
@@ -63,10 +65,14 @@ namespace Welririx.UI.Web.Events
 	{
 		private readonly string m_TabText;
 		public CmdSetCurrentTab(string tabPaneId, string tabText) : base(tabPaneId) { m_TabText = tabText; }
-		internal override void Apply(Control root)
+		/// <summary>Makes the tab current; a tab not shown yet asks for its content through its click rule.</summary>
+		internal override Result Run(AppletWindow window)
 		{
-			TabPane pane = Find<TabPane>(root);
-			if (pane != null) pane.CurrentTab = pane.Controls.OfType<Tab>().FirstOrDefault(t => t.Text == m_TabText) ?? pane.CurrentTab;
+			TabPane pane = Find<TabPane>(window.Root);
+			Tab tab = pane == null ? null : pane.Controls.OfType<Tab>().FirstOrDefault(t => t.Text == m_TabText);
+			if (tab == null || (tab == pane.CurrentTab && tab.Controls.Count > 0)) return Result.Success;
+			window.Applet.SetSource(pane.ID);
+			return AppletContainer.Invoke(window.Applet, tab.ClickRule, new object[] { tab.ID });
 		}
 		public override string ToString() { return base.ToString() + " \"" + m_TabText + "\""; }
 	}

@@ -1,0 +1,3 @@
+<%@ Control Language="C#" %>
+<wx:Tree id="trPurchaseOrderTree" runat="server" />
+<wx:UserControlContainer id="uccDetails" runat="server" />
