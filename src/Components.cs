@@ -231,9 +231,51 @@ namespace Welririx.Inventory.MaterialsManagement
 			Clear();
 		}
 
-		public Result AddPurchaseOrderLineItem() { return Insert(); }
-		public Result UpdatePurchaseOrderLineItem() { return Update(); }
-		public Result DeletePurchaseOrderLineItem() { return Delete(); }
+		/// <summary>Adds the line to its order with the next line number, status Open.</summary>
+		public Result AddPurchaseOrderLineItem()
+		{
+			Result res = LoadCatalogs();
+			if (!res.IsSuccess) return res;
+			POLineNumber = Converter.CastToInt(Welririx.Core.Data.Database.Query("SELECT MAX(POLineNumber) FROM PurchaseOrderLineItem WHERE PurchaseOrder = @p0", PurchaseOrder.PurchaseOrderKey).Rows[0][0]) + 1;
+			LineItemStatus = PurchaseOrderStatus.Open.ToString();
+			return res + Insert();
+		}
+
+		public Result UpdatePurchaseOrderLineItem()
+		{
+			Result res = LoadCatalogs();
+			return res.IsSuccess ? res + Update() : res;
+		}
+
+		/// <summary>Deletes the line; one with deliveries is refused with code 9015999.</summary>
+		public Result DeletePurchaseOrderLineItem()
+		{
+			if (PurchaseOrderDeliveries.Count > 0)
+				return new Result(this, 9015999, ResultSeverity.Error, "Line item " + PurchaseOrderLineItemKey + " has deliveries.");
+			return Delete();
+		}
+
+		/// <summary>Takes the part, manufacturer and vendor part by what was typed; an unknown one fails.</summary>
+		private Result LoadCatalogs()
+		{
+			Result res = Result.Success;
+			PartCatalog.IsDeleted = 0;
+			if (PartCatalog.PartNumber.Length > 0) res += Known(PartCatalog.LoadByID(), "part " + PartCatalog.PartNumber);
+			if (Manufacturer.Code.Length > 0) res += Known(Manufacturer.LoadByID(), "manufacturer " + Manufacturer.Code);
+			if (VendorPartCatalog.VendorPartNumber.Length > 0)
+			{
+				res += PurchaseOrder.LoadByKey();
+				VendorPartCatalog.Vendor.VendorKey = PurchaseOrder.Vendor.VendorKey;
+				VendorPartCatalog.IsDeleted = 0;
+				res += Known(VendorPartCatalog.LoadByID(), "vendor part " + VendorPartCatalog.VendorPartNumber);
+			}
+			return res;
+		}
+
+		private Result Known(Result load, string what)
+		{
+			return load.IsNoDataFound ? new Result(this, 0, ResultSeverity.Error, "Unknown " + what + ".") : load;
+		}
 	}
 
 	public class PurchaseOrderDelivery : BusinessComponent, IPurchaseOrderDelivery

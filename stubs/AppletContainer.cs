@@ -162,6 +162,7 @@ namespace Welririx.UI.Web
 		{
 			if (w.Closing) return EndClose(w);
 			if (!Windows.Contains(w)) return Result.Success;
+			w.Applet.RefreshBound();
 			foreach (Control c in VisualApplet.AllControls(w.Root).ToList())
 				typeof(Control).GetMethod("OnPreRender", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
 			w.Applet.RunSaveStateSettings();

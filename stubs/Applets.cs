@@ -196,7 +196,7 @@ namespace Welririx.UI.Web
 					DropDownBox ddb = c as DropDownBox;
 					if (ddb != null && ddb.Items.Count == 0 && value is Enum)
 						ddb.Items.AddRange(Enum.GetNames(value.GetType()).Select(n => new DropDownItem(n, n, "")));
-					vc.Value = value is Enum ? Enum.GetName(value.GetType(), value) ?? "" : Converter.CastToString(value);
+					vc.Value = Display(value);
 					vc.ValidationMessage = null;
 					m_Bound[c] = vc.Value;
 				}
@@ -209,10 +209,25 @@ namespace Welririx.UI.Web
 			}
 		}
 
+		private static string Display(object value)
+		{
+			return value is Enum ? Enum.GetName(value.GetType(), value) ?? "" : Converter.CastToString(value);
+		}
+
 		private void BindGrid(Grid grid)
 		{
 			var items = (Resolve(grid.DataField) as System.Collections.IEnumerable ?? new object[0]).Cast<object>();
 			grid.Bind(items.Select(item => (Func<string, object>)(path => Resolve(item, path))).ToList());
+		}
+
+		/// <summary>Shows the components' current values in the bound controls that nobody changed since.</summary>
+		internal void RefreshBound()
+		{
+			foreach (var bound in m_Bound.ToList())
+			{
+				IValueControl vc = (IValueControl)bound.Key;
+				if (vc.Value == bound.Value && AllControls(Window.Root).Contains(bound.Key) && Display(Resolve(vc.DataField)) != vc.Value) Bind(bound.Key);
+			}
 		}
 
 		/// <summary>Puts the values of the controls changed since they were bound into their components.</summary>
