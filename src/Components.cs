@@ -298,11 +298,53 @@ namespace Welririx.Inventory.MaterialsManagement
 			Clear();
 		}
 
-		public Result AddPurchaseOrderDelivery() { return Insert(); }
+		/// <summary>Adds the delivery to its line with the next delivery number, status Draft.</summary>
+		public Result AddPurchaseOrderDelivery()
+		{
+			DeliveryNumber = Converter.CastToInt(Welririx.Core.Data.Database.Query("SELECT MAX(DeliveryNumber) FROM PurchaseOrderDelivery WHERE PurchaseOrderLineItem = @p0", PurchaseOrderLineItem.PurchaseOrderLineItemKey).Rows[0][0]) + 1;
+			DeliveryStatus = PurchaseOrderStatus.Draft;
+			return Insert();
+		}
+
 		public Result UpdatePurchaseOrderDelivery() { return Update(); }
-		public Result DeletePurchaseOrderDelivery() { return Delete(); }
-		public Result ReceiptTransaction(double quantity, double quantityReceived) { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
-		public Result ReturnToVendorTransaction(double quantityReturned) { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
+
+		/// <summary>Deletes the delivery; one with received quantity (9017999) or purchase requests (9017998) is refused.</summary>
+		public Result DeletePurchaseOrderDelivery()
+		{
+			if (QuantityReceived > 0)
+				return new Result(this, 9017999, ResultSeverity.Error, "Delivery " + PurchaseOrderDeliveryKey + " has receipts.");
+			if (PurchaseOrderRequests.Count > 0)
+				return new Result(this, 9017998, ResultSeverity.Error, "Delivery " + PurchaseOrderDeliveryKey + " has purchase requests.");
+			return Delete();
+		}
+
+		/// <summary>
+		/// Receives a quantity: a delivery received in full becomes Complete, and a line whose
+		/// deliveries are all complete becomes Complete.
+		/// </summary>
+		public Result ReceiptTransaction(double quantity, double quantityReceived)
+		{
+			QuantityReceived += quantityReceived;
+			return SetReceivedStatus();
+		}
+
+		/// <summary>Returns a received quantity to the vendor.</summary>
+		public Result ReturnToVendorTransaction(double quantityReturned)
+		{
+			QuantityReceived = Math.Max(0, QuantityReceived - quantityReturned);
+			return SetReceivedStatus();
+		}
+
+		private Result SetReceivedStatus()
+		{
+			if (QuantityReceived >= PartsOrdered) DeliveryStatus = PurchaseOrderStatus.Complete;
+			else if (DeliveryStatus == PurchaseOrderStatus.Complete) DeliveryStatus = PurchaseOrderStatus.Open;
+			Result res = Update();
+			var line = (PurchaseOrderLineItem)PurchaseOrderLineItem;
+			res += line.LoadByKey();
+			line.LineItemStatus = (line.PurchaseOrderDeliveries.All(d => d.DeliveryStatus == PurchaseOrderStatus.Complete) ? PurchaseOrderStatus.Complete : PurchaseOrderStatus.Open).ToString();
+			return res + line.UpdatePurchaseOrderLineItem();
+		}
 	}
 
 	/// <summary>Ties a requisition line to a delivery.</summary>
@@ -372,8 +414,20 @@ namespace Welririx.Inventory.MaterialsManagement
 	public class PurchaseOrderDeliveryCollection : ComponentCollection<PurchaseOrderDelivery>
 	{
 		public PurchaseOrderDeliveryCollection(BusinessComponent owner) : base(owner) { }
-		public Result ActivateDeliveries() { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
-		public Result CancelDeliveries() { return new Result(this, 0, ResultSeverity.Error, "Not available yet."); }
+		/// <summary>Makes every delivery active (Open).</summary>
+		public Result ActivateDeliveries() { return SetStatus(PurchaseOrderStatus.Open); }
+		public Result CancelDeliveries() { return SetStatus(PurchaseOrderStatus.Cancelled); }
+
+		private Result SetStatus(PurchaseOrderStatus status)
+		{
+			Result res = Result.Success;
+			foreach (PurchaseOrderDelivery delivery in this)
+			{
+				delivery.DeliveryStatus = status;
+				res += delivery.UpdatePurchaseOrderDelivery();
+			}
+			return res;
+		}
 	}
 
 	public class PurchaseOrderRequestCollection : ComponentCollection<PurchaseOrderRequest>

@@ -194,6 +194,12 @@ namespace Welririx.Inventory.MaterialsManagement
 			// Declaration and Initialisation
 			Result rResult = Result.Success;
 
+			UserControlContainer deliveryContactUCC = FindControl(m_uccDeliveryContact) as UserControlContainer;
+			if (deliveryContactUCC != null)
+			{
+				deliveryContactUCC.PreRender += new EventHandler(PreRenderContacts);
+			}
+
 			// Call the base class method then combine result.
 			rResult += base.InitialLoad();
 

@@ -40,6 +40,7 @@ namespace Welririx.UI.Web
 
 		internal Result Request(string url, string kind, int width, int height, string title)
 		{
+			if (Container != null && Container.Windows.Contains(this)) return Container.OpenOwnWindow(this, url, kind, width, height, title);
 			Url = url; Kind = kind; Width = width; Height = height; Title = title; PageRequested = true;
 			return Result.Success;
 		}
@@ -148,9 +149,24 @@ namespace Welririx.UI.Web
 			return res + Finish(w);
 		}
 
+		/// <summary>Another window of an applet already shown (a modal page the applet serves itself).</summary>
+		internal Result OpenOwnWindow(AppletWindow opener, string url, string kind, int width, int height, string title)
+		{
+			var w = new AppletWindow { Container = this, Applet = opener.Applet, Moniker = opener.Moniker, Args = new object[0], Opener = opener };
+			w.Page = new AppletPage { Window = w };
+			w.Request(url, kind, width, height, title);
+			w.Applet.Window = w;
+			Windows.Add(w);
+			w.Root = ViewLoader.Load(url);
+			Result res = w.Applet.RunInitialLoad() + Finish(w);
+			opener.Applet.Window = opener;
+			return res;
+		}
+
 		/// <summary>A later action on a window: state, dirty fields, the rule, then render.</summary>
 		private Result Request(AppletWindow w, Func<Result> rule, string sourceId)
 		{
+			w.Applet.Window = w;
 			Result res = w.Applet.RunRetrieveStateSettings();
 			w.Applet.StoreDirtyFields();
 			w.Applet.SetSource(sourceId);
@@ -162,6 +178,7 @@ namespace Welririx.UI.Web
 		{
 			if (w.Closing) return EndClose(w);
 			if (!Windows.Contains(w)) return Result.Success;
+			w.Applet.Window = w;
 			w.Applet.RefreshBound();
 			foreach (Control c in VisualApplet.AllControls(w.Root).ToList())
 				typeof(Control).GetMethod("OnPreRender", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
@@ -173,8 +190,8 @@ namespace Welririx.UI.Web
 		private Result EndClose(AppletWindow w)
 		{
 			w.Closing = false;
-			if (w.Applet != null) w.Applet.RunCleanUpStateSettings();
 			Windows.Remove(w);
+			if (w.Applet != null && !Windows.Any(x => x.Applet == w.Applet)) w.Applet.RunCleanUpStateSettings();
 			AppletWindow opener = w.Opener;
 			if (w.CloseCallback == null || opener == null || !Windows.Contains(opener)) return Result.Success;
 			if (w.CloseCallback is string) return Request(opener, () => Invoke(opener.Applet, (string)w.CloseCallback, w.CloseValues), null);

@@ -1,0 +1,102 @@
+using System.Linq;
+using Welririx.Core.Data;
+using Welririx.Inventory.MaterialsManagement;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Purchasing.Tests
+{
+	public class DeliveryTests : HostTest
+	{
+		/// <summary>The viewer on an order made from requisition line 2 (7 to order), its line node shown.</summary>
+		private void LineShown()
+		{
+			Host.Open(MM + "PurchaseManagerApplet");
+			Host.Click("PerformSearch");
+			Host.Select("gLineItems", 1);
+			Host.Click("CreateNewPO");
+			Host.Set("ebVendor", "V100");
+			Host.Click("OnClickSave");
+			Host.Click("tpPurchaseOrder:OnClickLineItemsTab", "tabLineItems");
+			Host.Node("trPurchaseOrderTree", "PurchaseOrderLineItem_2_2");
+			Host.Click("OnClickNode");
+		}
+
+		private string[] Statuses() { return Grid("grdDeliveries").Rows.Select(r => r.Cells["DeliveryStatus"].Value.ToString()).ToArray(); }
+
+		[Fact]
+		public void AddModifyAndDeleteADelivery()
+		{
+			LineShown();
+			Host.Click("OnCreatePODelivery");
+			Assert.Equal("Add New Delivery", Host.Top.Title);
+			Assert.Equal("Hex bolt 10 mm", Control<EditBox>("ebLineItem").Text);
+			Assert.Equal("Delivery Contact", Control<GroupBox>("GroupBox123").GroupBoxTitle);
+			Host.Set("ebPartsOrdered", "3");
+			Host.Click("OnClickSave");
+			Assert.Equal("Add New Delivery", Host.Top.Title);
+			Host.Set("ebPromiseDate", "2026-07-01");
+			Host.Click("OnClickSave");
+			Assert.Equal(new object[] { 2, 3 }, Keys("grdDeliveries"));
+			Assert.Equal(new[] { "Draft", "Draft" }, Statuses());
+			Assert.Equal(2, Grid("grdDeliveries").Rows[1].Cells["DeliveryNumber"].Value);
+
+			Host.Click("OnEditPODelivery", 3);
+			Assert.Equal("Modify Delivery", Host.Top.Title);
+			Host.Set("ebPartsOrdered", "4");
+			Host.Click("OnClickSave");
+			Assert.Equal(4.0, Grid("grdDeliveries").Rows[1].Cells["PartsOrdered"].Value);
+
+			Host.Delete("grdDeliveries", 1);
+			Host.Click("OnDeletePODelivery");
+			Assert.Contains(Host.Messages, m => m.Contains("This delivery has purchase requests and cannot be deleted."));
+			Database.Execute("UPDATE PurchaseOrderDelivery SET QuantityReceived = 1 WHERE PurchaseOrderDeliveryKey = 3");
+			Host.Delete("grdDeliveries", 2);
+			Host.Click("OnDeletePODelivery");
+			Assert.Contains(Host.Messages, m => m.Contains("This delivery has received quantities and cannot be deleted."));
+			Database.Execute("UPDATE PurchaseOrderDelivery SET QuantityReceived = 0");
+			Host.Delete("grdDeliveries", 2);
+			Host.Click("OnDeletePODelivery");
+			Assert.Equal(new object[] { 2 }, Keys("grdDeliveries"));
+		}
+
+		[Fact]
+		public void ActivateAndCancelTheOrdersOrALinesDeliveries()
+		{
+			LineShown();
+			Host.Click("OnClickActivatePODeliveries");
+			Assert.Contains(Host.Messages, m => m.Contains("The deliveries are active."));
+			Assert.Equal(new[] { "Open" }, Statuses());
+			Host.Click("OnClickCancelPODeliveries");
+			Assert.Contains(Host.Messages, m => m.Contains("The deliveries are cancelled."));
+			Assert.Equal(new[] { "Cancelled" }, Statuses());
+
+			Host.Click("OnContextMenuClick", "Activate Deliveries");
+			Assert.Equal(new[] { "Open" }, Statuses());
+			Host.Click("OnContextMenuClick", "Cancel Deliveries");
+			Assert.Equal(new[] { "Cancelled" }, Statuses());
+		}
+
+		[Fact]
+		public void ReceiveCompletesTheDeliveryAndLineAndReturnLowersIt()
+		{
+			LineShown();
+			Host.Node("trPurchaseOrderTree", "PurchaseOrderDelivery_2_2");
+			Host.Click("OnContextMenuClick", "Receive Service");
+			Assert.Equal("Receive Quantity", Host.Top.Title);
+			Assert.Equal(new[] { "0.00", "7.00", "0.00" }, new[] { "ebTotalQuantity", "ebQtyReceived", "ebQtyReturned" }.Select(id => Control<EditBox>(id).Text));
+			Host.Click("OnReceiptDeliverySave");
+			Assert.Equal("7", Control<EditBox>("ebQuantityReceived").Text);
+			Assert.Equal("Complete", Control<DropDownBox>("ddDeliveryStatus").Value);
+			Assert.Equal("Complete", Database.Query("SELECT LineItemStatus FROM PurchaseOrderLineItem").Rows[0][0]);
+
+			Host.Click("OnContextMenuClick", "Receive Service");
+			Assert.Equal("7.00", Control<EditBox>("ebTotalQuantity").Text);
+			Assert.Equal("0.00", Control<EditBox>("ebQtyReceived").Text);
+			Host.Set("ebQtyReturned", "2.5");
+			Host.Click("OnReceiptDeliverySave");
+			Assert.Equal("4.5", Control<EditBox>("ebQuantityReceived").Text);
+			Assert.Equal("Open", Control<DropDownBox>("ddDeliveryStatus").Value);
+		}
+	}
+}
