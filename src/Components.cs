@@ -368,7 +368,17 @@ namespace Welririx.Inventory.MaterialsManagement
 			return LoadWhere(true, "PurchaseOrderDelivery", PurchaseOrderDelivery.PurchaseOrderDeliveryKey, "RequisitionLine", RequisitionLine.LineItemSingleKey);
 		}
 
-		public Result AddPurchaseOrderRequest() { return Insert(); }
+		/// <summary>Ties the requisition line to the delivery; a line already tied to it is refused with code 6011.</summary>
+		public Result AddPurchaseOrderRequest()
+		{
+			var existing = new PurchaseOrderRequest();
+			existing.PurchaseOrderDelivery.PurchaseOrderDeliveryKey = PurchaseOrderDelivery.PurchaseOrderDeliveryKey;
+			existing.RequisitionLine.LineItemSingleKey = RequisitionLine.LineItemSingleKey;
+			if (!existing.LoadByKey().IsNoDataFound)
+				return new Result(this, 6011, ResultSeverity.Error, "Requisition line " + RequisitionLine.LineItemSingleKey + " is already on this delivery.");
+			return Insert();
+		}
+
 		public Result UpdatePurchaseOrderRequest() { return Update(); }
 		public Result DeletePurchaseOrderRequest() { return Delete(); }
 	}

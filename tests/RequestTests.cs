@@ -1,0 +1,89 @@
+using System.Linq;
+using Welririx.Core.Data;
+using Welririx.Inventory.MaterialsManagement;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Purchasing.Tests
+{
+	public class RequestTests : HostTest
+	{
+		/// <summary>The viewer on an order made from requisition line 2, its delivery (key 2) shown.</summary>
+		private void DeliveryShown()
+		{
+			Host.Open(MM + "PurchaseManagerApplet");
+			Host.Click("PerformSearch");
+			Host.Select("gLineItems", 1);
+			Host.Click("CreateNewPO");
+			Host.Set("ebVendor", "V100");
+			Host.Click("OnClickSave");
+			Host.Click("tpPurchaseOrder:OnClickLineItemsTab", "tabLineItems");
+			Host.Node("trPurchaseOrderTree", "PurchaseOrderDelivery_2_2");
+			Host.Click("OnClickNode");
+		}
+
+		private void Attach(int requisition, int line)
+		{
+			Host.Click("OnCreatePORequest");
+			Host.Click("OnClickRequisitionPopup");
+			Assert.Equal("Welririx.Inventory.Transactions.RequisitionLineItemPopupApplet", Host.Top.Moniker);
+			Host.Close(requisition, line);
+			Host.Click("OnClickSave");
+		}
+
+		[Fact]
+		public void AttachOnlyAnOpenMaterialsRequestLineOnce()
+		{
+			DeliveryShown();
+			Attach(2, 2);
+			Assert.Equal("Attach Purchase Request", Host.Top.Title);
+			Assert.Contains("This requisition line cannot be attached to a purchase order.", Host.Messages.Single());
+			Host.Close();
+			Attach(9, 9);
+			Assert.Equal("Attach Purchase Request", Host.Top.Title);
+			Assert.Empty(Host.Messages);
+			Host.Close();
+
+			Attach(3, 1);
+			Assert.IsType<PurchaseOrderInfoViewerApplet>(Host.Top.Applet);
+			Assert.Equal(new object[] { "2-2", "2-6" }, Keys("grdRequests"));
+
+			Attach(3, 1);
+			Assert.Contains(Host.Messages, m => m.Contains("This requisition line is already attached to the delivery."));
+		}
+
+		[Fact]
+		public void UnitPopupFillsBothBoxes()
+		{
+			DeliveryShown();
+			Host.Click("OnCreatePORequest");
+			Host.Click("OnClickUOMPopup");
+			Host.Select("gResults", 1);
+			Host.Click("OnOK");
+			Assert.Equal("EA", Control<EditBox>("ebRequestedQtyUOM").Text);
+			Assert.Equal("EA", Control<EditBox>("ebQtyReceived").Text);
+		}
+
+		[Fact]
+		public void ModifyShowsAClosedLinesStatusThenDelete()
+		{
+			DeliveryShown();
+			Database.Execute("UPDATE LineItemSingle SET Status = 'L' WHERE LineItemSingleKey = 2");
+			Host.Click("OnEditPORequest", "2-2");
+			Assert.Equal("Modify Purchase Request", Host.Top.Title);
+			Assert.Equal("CLOSED", Control<EditBox>("ebRequestStatus").Text);
+			Assert.Equal("1", Control<EditBox>("ebRequestLineNumber").Text);
+			Host.Close();
+
+			Database.Execute("UPDATE LineItemSingle SET Status = 'A', RequestType = 'M' WHERE LineItemSingleKey = 2");
+			Host.Click("OnEditPORequest", "2-2");
+			Host.Set("ebRequestedQuantity", "5");
+			Host.Click("OnClickSave");
+			Assert.Equal(5.0, System.Convert.ToDouble(Grid("grdRequests").Rows[0].Cells["RequestedQuantity"].Value));
+
+			Host.Delete("grdRequests", 1);
+			Host.Click("OnDeletePORequest");
+			Assert.Empty(Grid("grdRequests").Rows);
+		}
+	}
+}
