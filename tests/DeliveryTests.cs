@@ -8,26 +8,12 @@ namespace Purchasing.Tests
 {
 	public class DeliveryTests : HostTest
 	{
-		/// <summary>The viewer on an order made from requisition line 2 (7 to order), its line node shown.</summary>
-		private void LineShown()
-		{
-			Host.Open(MM + "PurchaseManagerApplet");
-			Host.Click("PerformSearch");
-			Host.Select("gLineItems", 1);
-			Host.Click("CreateNewPO");
-			Host.Set("ebVendor", "V100");
-			Host.Click("OnClickSave");
-			Host.Click("tpPurchaseOrder:OnClickLineItemsTab", "tabLineItems");
-			Host.Node("trPurchaseOrderTree", "PurchaseOrderLineItem_2_2");
-			Host.Click("OnClickNode");
-		}
-
 		private string[] Statuses() { return Grid("grdDeliveries").Rows.Select(r => r.Cells["DeliveryStatus"].Value.ToString()).ToArray(); }
 
 		[Fact]
 		public void AddModifyAndDeleteADelivery()
 		{
-			LineShown();
+			ViewerShowing("PurchaseOrderLineItem_2_2");
 			Host.Click("OnCreatePODelivery");
 			Assert.Equal("Add New Delivery", Host.Top.Title);
 			Assert.Equal("Hex bolt 10 mm", Control<EditBox>("ebLineItem").Text);
@@ -63,7 +49,7 @@ namespace Purchasing.Tests
 		[Fact]
 		public void ActivateAndCancelTheOrdersOrALinesDeliveries()
 		{
-			LineShown();
+			ViewerShowing("PurchaseOrderLineItem_2_2");
 			Host.Click("OnClickActivatePODeliveries");
 			Assert.Contains(Host.Messages, m => m.Contains("The deliveries are active."));
 			Assert.Equal(new[] { "Open" }, Statuses());
@@ -80,7 +66,7 @@ namespace Purchasing.Tests
 		[Fact]
 		public void ReceiveCompletesTheDeliveryAndLineAndReturnLowersIt()
 		{
-			LineShown();
+			ViewerShowing("PurchaseOrderLineItem_2_2");
 			Host.Node("trPurchaseOrderTree", "PurchaseOrderDelivery_2_2");
 			Host.Click("OnContextMenuClick", "Receive Service");
 			Assert.Equal("Receive Quantity", Host.Top.Title);

@@ -34,6 +34,20 @@ namespace Purchasing.Tests
 
 		protected Grid Grid(string id) { return Control<Grid>(id); }
 
+		/// <summary>The viewer on a new order for V100 made from requisition line 2 (7 to order), with this node shown.</summary>
+		protected void ViewerShowing(string nodeId)
+		{
+			Host.Open(MM + "PurchaseManagerApplet");
+			Host.Click("PerformSearch");
+			Host.Select("gLineItems", 1);
+			Host.Click("CreateNewPO");
+			Host.Set("ebVendor", "V100");
+			Host.Click("OnClickSave");
+			Host.Click("tpPurchaseOrder:OnClickLineItemsTab", "tabLineItems");
+			Host.Node("trPurchaseOrderTree", nodeId);
+			Host.Click("OnClickNode");
+		}
+
 		protected object[] Keys(string gridId) { return Grid(gridId).Rows.Select(r => r.Key).ToArray(); }
 	}
 }

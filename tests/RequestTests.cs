@@ -8,20 +8,6 @@ namespace Purchasing.Tests
 {
 	public class RequestTests : HostTest
 	{
-		/// <summary>The viewer on an order made from requisition line 2, its delivery (key 2) shown.</summary>
-		private void DeliveryShown()
-		{
-			Host.Open(MM + "PurchaseManagerApplet");
-			Host.Click("PerformSearch");
-			Host.Select("gLineItems", 1);
-			Host.Click("CreateNewPO");
-			Host.Set("ebVendor", "V100");
-			Host.Click("OnClickSave");
-			Host.Click("tpPurchaseOrder:OnClickLineItemsTab", "tabLineItems");
-			Host.Node("trPurchaseOrderTree", "PurchaseOrderDelivery_2_2");
-			Host.Click("OnClickNode");
-		}
-
 		private void Attach(int requisition, int line)
 		{
 			Host.Click("OnCreatePORequest");
@@ -34,7 +20,7 @@ namespace Purchasing.Tests
 		[Fact]
 		public void AttachOnlyAnOpenMaterialsRequestLineOnce()
 		{
-			DeliveryShown();
+			ViewerShowing("PurchaseOrderDelivery_2_2");
 			Attach(2, 2);
 			Assert.Equal("Attach Purchase Request", Host.Top.Title);
 			Assert.Contains("This requisition line cannot be attached to a purchase order.", Host.Messages.Single());
@@ -55,7 +41,7 @@ namespace Purchasing.Tests
 		[Fact]
 		public void UnitPopupFillsBothBoxes()
 		{
-			DeliveryShown();
+			ViewerShowing("PurchaseOrderDelivery_2_2");
 			Host.Click("OnCreatePORequest");
 			Host.Click("OnClickUOMPopup");
 			Host.Select("gResults", 1);
@@ -67,7 +53,7 @@ namespace Purchasing.Tests
 		[Fact]
 		public void ModifyShowsAClosedLinesStatusThenDelete()
 		{
-			DeliveryShown();
+			ViewerShowing("PurchaseOrderDelivery_2_2");
 			Database.Execute("UPDATE LineItemSingle SET Status = 'L' WHERE LineItemSingleKey = 2");
 			Host.Click("OnEditPORequest", "2-2");
 			Assert.Equal("Modify Purchase Request", Host.Top.Title);
