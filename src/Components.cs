@@ -138,8 +138,7 @@ namespace Welririx.Inventory.MaterialsManagement
 		/// <summary>Takes the vendor by the number set; an unknown number fails.</summary>
 		private Result LoadVendor()
 		{
-			Result res = Vendor.LoadByID();
-			return res.IsNoDataFound ? new Result(this, 0, ResultSeverity.Error, "Unknown vendor " + Vendor.VendorNumber + ".") : res;
+			return ComponentRules.Known(this, Vendor.LoadByID(), "vendor " + Vendor.VendorNumber);
 		}
 
 		/// <summary>Stores the order's fields, the vendor taken by its number.</summary>
@@ -166,19 +165,17 @@ namespace Welririx.Inventory.MaterialsManagement
 		public Result AddRequisitionLineItem(ILineItemSingleCollection lines)
 		{
 			Result res = Result.Success;
-			int lineNumber = PurchaseOrderLineItems.Select(l => l.POLineNumber).DefaultIfEmpty(0).Max();
 			foreach (LineItemSingle line in lines)
 			{
 				double quantity = line.Quantity - line.QuantityOrdered;
 				if (quantity <= 0) continue;
 
-				var item = new PurchaseOrderLineItem { POLineNumber = ++lineNumber, LineItemType = PurchaseOrderItemType.Item,
-					LineItemStatus = PurchaseOrderStatus.Open.ToString(), PartCatalog = line.PartCatalog, Description = line.Description, QuantityOrdered = quantity };
+				var item = new PurchaseOrderLineItem { LineItemType = PurchaseOrderItemType.Item, PartCatalog = line.PartCatalog, Description = line.Description, QuantityOrdered = quantity };
 				item.PurchaseOrder.PurchaseOrderKey = PurchaseOrderKey;
 				item.UnitOfPurchase.Code = line.PartCatalog.StockUnitOfMeasure.Code;
 				res += item.AddPurchaseOrderLineItem();
 
-				var delivery = new PurchaseOrderDelivery { DeliveryNumber = 1, DeliveryStatus = PurchaseOrderStatus.Draft, PartsOrdered = quantity, PromiseDate = line.NeedDate };
+				var delivery = new PurchaseOrderDelivery { PartsOrdered = quantity, PromiseDate = line.NeedDate };
 				delivery.PurchaseOrder.PurchaseOrderKey = PurchaseOrderKey;
 				delivery.PurchaseOrderLineItem.PurchaseOrderLineItemKey = item.PurchaseOrderLineItemKey;
 				res += delivery.AddPurchaseOrderDelivery();
@@ -236,7 +233,7 @@ namespace Welririx.Inventory.MaterialsManagement
 		{
 			Result res = LoadCatalogs();
 			if (!res.IsSuccess) return res;
-			POLineNumber = Converter.CastToInt(Welririx.Core.Data.Database.Query("SELECT MAX(POLineNumber) FROM PurchaseOrderLineItem WHERE PurchaseOrder = @p0", PurchaseOrder.PurchaseOrderKey).Rows[0][0]) + 1;
+			POLineNumber = ComponentRules.NextNumber("PurchaseOrderLineItem", "POLineNumber", "PurchaseOrder", PurchaseOrder.PurchaseOrderKey);
 			LineItemStatus = PurchaseOrderStatus.Open.ToString();
 			return res + Insert();
 		}
@@ -260,21 +257,16 @@ namespace Welririx.Inventory.MaterialsManagement
 		{
 			Result res = Result.Success;
 			PartCatalog.IsDeleted = 0;
-			if (PartCatalog.PartNumber.Length > 0) res += Known(PartCatalog.LoadByID(), "part " + PartCatalog.PartNumber);
-			if (Manufacturer.Code.Length > 0) res += Known(Manufacturer.LoadByID(), "manufacturer " + Manufacturer.Code);
+			if (PartCatalog.PartNumber.Length > 0) res += ComponentRules.Known(this, PartCatalog.LoadByID(), "part " + PartCatalog.PartNumber);
+			if (Manufacturer.Code.Length > 0) res += ComponentRules.Known(this, Manufacturer.LoadByID(), "manufacturer " + Manufacturer.Code);
 			if (VendorPartCatalog.VendorPartNumber.Length > 0)
 			{
 				res += PurchaseOrder.LoadByKey();
 				VendorPartCatalog.Vendor.VendorKey = PurchaseOrder.Vendor.VendorKey;
 				VendorPartCatalog.IsDeleted = 0;
-				res += Known(VendorPartCatalog.LoadByID(), "vendor part " + VendorPartCatalog.VendorPartNumber);
+				res += ComponentRules.Known(this, VendorPartCatalog.LoadByID(), "vendor part " + VendorPartCatalog.VendorPartNumber);
 			}
 			return res;
-		}
-
-		private Result Known(Result load, string what)
-		{
-			return load.IsNoDataFound ? new Result(this, 0, ResultSeverity.Error, "Unknown " + what + ".") : load;
 		}
 	}
 
@@ -301,7 +293,7 @@ namespace Welririx.Inventory.MaterialsManagement
 		/// <summary>Adds the delivery to its line with the next delivery number, status Draft.</summary>
 		public Result AddPurchaseOrderDelivery()
 		{
-			DeliveryNumber = Converter.CastToInt(Welririx.Core.Data.Database.Query("SELECT MAX(DeliveryNumber) FROM PurchaseOrderDelivery WHERE PurchaseOrderLineItem = @p0", PurchaseOrderLineItem.PurchaseOrderLineItemKey).Rows[0][0]) + 1;
+			DeliveryNumber = ComponentRules.NextNumber("PurchaseOrderDelivery", "DeliveryNumber", "PurchaseOrderLineItem", PurchaseOrderLineItem.PurchaseOrderLineItemKey);
 			DeliveryStatus = PurchaseOrderStatus.Draft;
 			return Insert();
 		}
@@ -414,6 +406,22 @@ namespace Welririx.Inventory.MaterialsManagement
 		internal Result UpdateQuantityOrdered() { return Update(); }
 	}
 	#endregion
+
+	/// <summary>Rules the components share.</summary>
+	internal static class ComponentRules
+	{
+		/// <summary>A load that found nothing becomes an error naming what is unknown.</summary>
+		internal static Result Known(object sender, Result load, string what)
+		{
+			return load.IsNoDataFound ? new Result(sender, 0, ResultSeverity.Error, "Unknown " + what + ".") : load;
+		}
+
+		/// <summary>The next number of a column among the rows of one parent.</summary>
+		internal static int NextNumber(string table, string column, string parentColumn, int parentKey)
+		{
+			return Converter.CastToInt(Welririx.Core.Data.Database.Query("SELECT MAX([" + column + "]) FROM [" + table + "] WHERE [" + parentColumn + "] = @p0", parentKey).Rows[0][0]) + 1;
+		}
+	}
 
 	#region Collections
 	public class PurchaseOrderLineItemCollection : ComponentCollection<PurchaseOrderLineItem>

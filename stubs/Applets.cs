@@ -223,20 +223,22 @@ namespace Welririx.UI.Web
 		/// <summary>Shows the components' current values in the bound controls that nobody changed since.</summary>
 		internal void RefreshBound()
 		{
+			var onPage = new HashSet<Control>(AllControls(Window.Root));
 			foreach (var bound in m_Bound.ToList())
 			{
 				IValueControl vc = (IValueControl)bound.Key;
-				if (vc.Value == bound.Value && AllControls(Window.Root).Contains(bound.Key) && Display(Resolve(vc.DataField)) != vc.Value) Bind(bound.Key);
+				if (vc.Value == bound.Value && onPage.Contains(bound.Key) && Display(Resolve(vc.DataField)) != vc.Value) Bind(bound.Key);
 			}
 		}
 
 		/// <summary>Puts the values of the controls changed since they were bound into their components.</summary>
 		internal void StoreDirtyFields()
 		{
+			var onPage = new HashSet<Control>(AllControls(Window.Root));
 			foreach (var bound in m_Bound.ToList())
 			{
 				IValueControl vc = (IValueControl)bound.Key;
-				if (vc.Value == bound.Value || !AllControls(Window.Root).Contains(bound.Key)) continue;
+				if (vc.Value == bound.Value || !onPage.Contains(bound.Key)) continue;
 				int dot = vc.DataField.LastIndexOf('.');
 				object owner = Resolve(vc.DataField.Substring(0, dot));
 				var prop = owner == null ? null : owner.GetType().GetProperty(vc.DataField.Substring(dot + 1));
