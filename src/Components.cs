@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Inventory;
@@ -8,15 +7,49 @@ using Welririx.Resources;
 namespace Welririx.Inventory.MaterialsManagement
 {
 	#region Enumerations
-	/// <summary>Status of a purchase order, its line items and deliveries; stored as its letter.</summary>
-	public enum PurchaseOrderStatus { AllOpen = ' ', Approved = 'A', Cancelled = 'C', Closed = 'L', Complete = 'M', Draft = 'D', Open = 'O', Submitted = 'S' }
+	/// <summary>
+	/// Status of a purchase order, its line items and deliveries; stored as its letter.
+	/// </summary>
+	public enum PurchaseOrderStatus
+	{
+		AllOpen = ' ',
+		Approved = 'A',
+		Cancelled = 'C',
+		Closed = 'L',
+		Complete = 'M',
+		Draft = 'D',
+		Open = 'O',
+		Submitted = 'S'
+	}
 
-	public enum PurchaseOrderItemType { Item = 'I', Nonstocked = 'N', Registered = 'R' }
+	/// <summary>
+	/// Type of a purchase order line item; stored as its letter.
+	/// </summary>
+	public enum PurchaseOrderItemType
+	{
+		Item = 'I',
+		Nonstocked = 'N',
+		Registered = 'R'
+	}
 
-	/// <summary>Status of a requisition line; stored as its letter.</summary>
-	public enum RequisitionStatus { CLOSED = 'L', COMPLETE = 'M', CANCELLED = 'C', DECLINED = 'D' }
+	/// <summary>
+	/// Status of a requisition line; stored as its letter.
+	/// </summary>
+	public enum RequisitionStatus
+	{
+		CLOSED = 'L',
+		COMPLETE = 'M',
+		CANCELLED = 'C',
+		DECLINED = 'D'
+	}
 
-	public enum RequisitionRequestType { MATERIALSREQUEST = 'M' }
+	/// <summary>
+	/// Request type of a requisition line; stored as its letter.
+	/// </summary>
+	public enum RequisitionRequestType
+	{
+		MATERIALSREQUEST = 'M'
+	}
 	#endregion
 
 	#region Interfaces
@@ -86,7 +119,9 @@ namespace Welririx.Inventory.MaterialsManagement
 		Result DeletePurchaseOrderRequest();
 	}
 
-	/// <summary>A requisition line.</summary>
+	/// <summary>
+	/// A requisition line.
+	/// </summary>
 	public interface ILineItemSingle
 	{
 		int LineItemSingleKey { get; set; }
@@ -105,12 +140,14 @@ namespace Welririx.Inventory.MaterialsManagement
 	#endregion
 
 	#region Components
+	/// <summary>
+	/// A purchase order: its vendor, status and dates, with its line items and deliveries.
+	/// </summary>
 	public class PurchaseOrder : BusinessComponent, IPurchaseOrder
 	{
 		public int PurchaseOrderKey { get; set; }
 		public PurchaseOrderStatus POStatus { get; set; }
 		public IVendor Vendor { get; private set; }
-		public DateTime OrderDate { get; set; }
 		public DateTime NeedByDate { get; set; }
 		public string Description { get; set; }
 		public string Comments { get; set; }
@@ -125,35 +162,51 @@ namespace Welririx.Inventory.MaterialsManagement
 			Clear();
 		}
 
-		/// <summary>Stores a new order for the vendor whose number is set, dated today.</summary>
+		/// <summary>
+		/// Stores a new order for the vendor whose number is set.
+		/// </summary>
 		public Result AddPurchaseOrder()
 		{
-			Result res = LoadVendor();
-			if (!res.IsSuccess) return res;
-			if (OrderDate == DateTime.MinValue) OrderDate = DateTime.Today;
-			res += Insert();
+			Result res = Result.Success;
+			res += LoadVendor();
+			if (res.IsSuccess)
+			{
+				res += Insert();
+			}
 			return res;
 		}
 
-		/// <summary>Takes the vendor by the number set; an unknown number fails.</summary>
+		/// <summary>
+		/// Takes the vendor by the number set; an unknown number fails.
+		/// </summary>
 		private Result LoadVendor()
 		{
 			return ComponentRules.Known(this, Vendor.LoadByID(), "vendor " + Vendor.VendorNumber);
 		}
 
-		/// <summary>Stores the order's fields, the vendor taken by its number.</summary>
+		/// <summary>
+		/// Stores the order's fields, the vendor taken by its number.
+		/// </summary>
 		public Result UpdatePurchaseOrder()
 		{
-			Result res = LoadVendor();
-			if (!res.IsSuccess) return res;
-			res += Update();
+			Result res = Result.Success;
+			res += LoadVendor();
+			if (res.IsSuccess)
+			{
+				res += Update();
+			}
 			return res;
 		}
-		/// <summary>Deletes the loaded order; one with line items is refused with code 9013999.</summary>
+
+		/// <summary>
+		/// Deletes the loaded order; one with line items is refused with code 9013999.
+		/// </summary>
 		public Result DeletePurchaseOrder()
 		{
 			if (PurchaseOrderLineItems.Count > 0)
+			{
 				return new Result(this, 9013999, ResultSeverity.Error, "Purchase order " + PurchaseOrderKey + " has line items.");
+			}
 			return Delete();
 		}
 
@@ -168,36 +221,57 @@ namespace Welririx.Inventory.MaterialsManagement
 			foreach (LineItemSingle line in lines)
 			{
 				double quantity = line.Quantity - line.QuantityOrdered;
-				if (quantity <= 0) continue;
+				if (quantity <= 0)
+				{
+					continue;
+				}
 
-				var item = new PurchaseOrderLineItem { LineItemType = PurchaseOrderItemType.Item, PartCatalog = line.PartCatalog, Description = line.Description, QuantityOrdered = quantity };
+				PurchaseOrderLineItem item = new PurchaseOrderLineItem();
 				item.PurchaseOrder.PurchaseOrderKey = PurchaseOrderKey;
+				item.LineItemType = PurchaseOrderItemType.Item;
+				item.PartCatalog = line.PartCatalog;
+				item.Description = line.Description;
+				item.QuantityOrdered = quantity;
 				item.UnitOfPurchase.Code = line.PartCatalog.StockUnitOfMeasure.Code;
 				res += item.AddPurchaseOrderLineItem();
 
-				var delivery = new PurchaseOrderDelivery { PartsOrdered = quantity, PromiseDate = line.NeedDate };
+				PurchaseOrderDelivery delivery = new PurchaseOrderDelivery();
 				delivery.PurchaseOrder.PurchaseOrderKey = PurchaseOrderKey;
 				delivery.PurchaseOrderLineItem.PurchaseOrderLineItemKey = item.PurchaseOrderLineItemKey;
+				delivery.PartsOrdered = quantity;
+				delivery.PromiseDate = line.NeedDate;
 				res += delivery.AddPurchaseOrderDelivery();
 
-				var request = new PurchaseOrderRequest { RequestedQuantity = quantity };
+				PurchaseOrderRequest request = new PurchaseOrderRequest();
 				request.PurchaseOrderDelivery.PurchaseOrderDeliveryKey = delivery.PurchaseOrderDeliveryKey;
 				request.RequisitionLine.LineItemSingleKey = line.LineItemSingleKey;
+				request.RequestedQuantity = quantity;
 				res += request.AddPurchaseOrderRequest();
 
 				line.QuantityOrdered += quantity;
 				res += line.UpdateQuantityOrdered();
 			}
-			return res + PurchaseOrderLineItems.Load();
+			res += PurchaseOrderLineItems.Load();
+			return res;
 		}
 
-		/// <summary>The sum over the line items of unit cost times quantity ordered.</summary>
+		/// <summary>
+		/// The sum over the line items of unit cost times quantity ordered.
+		/// </summary>
 		public decimal GetTotalCost()
 		{
-			return PurchaseOrderLineItems.Sum(l => l.UnitCost * (decimal)l.QuantityOrdered);
+			decimal total = 0;
+			foreach (PurchaseOrderLineItem item in PurchaseOrderLineItems)
+			{
+				total += item.UnitCost * (decimal)item.QuantityOrdered;
+			}
+			return total;
 		}
 	}
 
+	/// <summary>
+	/// A line of a purchase order: a part or a service, its units, quantity and cost.
+	/// </summary>
 	public class PurchaseOrderLineItem : BusinessComponent, IPurchaseOrderLineItem
 	{
 		public int PurchaseOrderLineItemKey { get; set; }
@@ -228,37 +302,63 @@ namespace Welririx.Inventory.MaterialsManagement
 			Clear();
 		}
 
-		/// <summary>Adds the line to its order with the next line number, status Open.</summary>
+		/// <summary>
+		/// Adds the line to its order with the next line number, status Open.
+		/// </summary>
 		public Result AddPurchaseOrderLineItem()
 		{
-			Result res = LoadCatalogs();
-			if (!res.IsSuccess) return res;
-			POLineNumber = ComponentRules.NextNumber("PurchaseOrderLineItem", "POLineNumber", "PurchaseOrder", PurchaseOrder.PurchaseOrderKey);
-			LineItemStatus = PurchaseOrderStatus.Open.ToString();
-			return res + Insert();
+			Result res = Result.Success;
+			res += LoadCatalogs();
+			if (res.IsSuccess)
+			{
+				POLineNumber = ComponentRules.NextNumber("PurchaseOrderLineItem", "POLineNumber", "PurchaseOrder", PurchaseOrder.PurchaseOrderKey);
+				LineItemStatus = PurchaseOrderStatus.Open.ToString();
+				res += Insert();
+			}
+			return res;
 		}
 
+		/// <summary>
+		/// Stores the line's fields, the catalogs taken by what was typed.
+		/// </summary>
 		public Result UpdatePurchaseOrderLineItem()
 		{
-			Result res = LoadCatalogs();
-			return res.IsSuccess ? res + Update() : res;
+			Result res = Result.Success;
+			res += LoadCatalogs();
+			if (res.IsSuccess)
+			{
+				res += Update();
+			}
+			return res;
 		}
 
-		/// <summary>Deletes the line; one with deliveries is refused with code 9015999.</summary>
+		/// <summary>
+		/// Deletes the line; one with deliveries is refused with code 9015999.
+		/// </summary>
 		public Result DeletePurchaseOrderLineItem()
 		{
 			if (PurchaseOrderDeliveries.Count > 0)
+			{
 				return new Result(this, 9015999, ResultSeverity.Error, "Line item " + PurchaseOrderLineItemKey + " has deliveries.");
+			}
 			return Delete();
 		}
 
-		/// <summary>Takes the part, manufacturer and vendor part by what was typed; an unknown one fails.</summary>
+		/// <summary>
+		/// Takes the part, manufacturer and vendor part by what was typed; an unknown one fails.
+		/// </summary>
 		private Result LoadCatalogs()
 		{
 			Result res = Result.Success;
 			PartCatalog.IsDeleted = 0;
-			if (PartCatalog.PartNumber.Length > 0) res += ComponentRules.Known(this, PartCatalog.LoadByID(), "part " + PartCatalog.PartNumber);
-			if (Manufacturer.Code.Length > 0) res += ComponentRules.Known(this, Manufacturer.LoadByID(), "manufacturer " + Manufacturer.Code);
+			if (PartCatalog.PartNumber.Length > 0)
+			{
+				res += ComponentRules.Known(this, PartCatalog.LoadByID(), "part " + PartCatalog.PartNumber);
+			}
+			if (Manufacturer.Code.Length > 0)
+			{
+				res += ComponentRules.Known(this, Manufacturer.LoadByID(), "manufacturer " + Manufacturer.Code);
+			}
 			if (VendorPartCatalog.VendorPartNumber.Length > 0)
 			{
 				res += PurchaseOrder.LoadByKey();
@@ -270,6 +370,9 @@ namespace Welririx.Inventory.MaterialsManagement
 		}
 	}
 
+	/// <summary>
+	/// A delivery of a line item: the quantity ordered for a promise date and what was received.
+	/// </summary>
 	public class PurchaseOrderDelivery : BusinessComponent, IPurchaseOrderDelivery
 	{
 		public int PurchaseOrderDeliveryKey { get; set; }
@@ -290,7 +393,9 @@ namespace Welririx.Inventory.MaterialsManagement
 			Clear();
 		}
 
-		/// <summary>Adds the delivery to its line with the next delivery number, status Draft.</summary>
+		/// <summary>
+		/// Adds the delivery to its line with the next delivery number, status Draft.
+		/// </summary>
 		public Result AddPurchaseOrderDelivery()
 		{
 			DeliveryNumber = ComponentRules.NextNumber("PurchaseOrderDelivery", "DeliveryNumber", "PurchaseOrderLineItem", PurchaseOrderLineItem.PurchaseOrderLineItemKey);
@@ -298,15 +403,28 @@ namespace Welririx.Inventory.MaterialsManagement
 			return Insert();
 		}
 
-		public Result UpdatePurchaseOrderDelivery() { return Update(); }
+		/// <summary>
+		/// Stores the delivery's fields.
+		/// </summary>
+		public Result UpdatePurchaseOrderDelivery()
+		{
+			return Update();
+		}
 
-		/// <summary>Deletes the delivery; one with received quantity (9017999) or purchase requests (9017998) is refused.</summary>
+		/// <summary>
+		/// Deletes the delivery; one with received quantity (9017999) or purchase requests
+		/// (9017998) is refused.
+		/// </summary>
 		public Result DeletePurchaseOrderDelivery()
 		{
 			if (QuantityReceived > 0)
+			{
 				return new Result(this, 9017999, ResultSeverity.Error, "Delivery " + PurchaseOrderDeliveryKey + " has receipts.");
+			}
 			if (PurchaseOrderRequests.Count > 0)
+			{
 				return new Result(this, 9017998, ResultSeverity.Error, "Delivery " + PurchaseOrderDeliveryKey + " has purchase requests.");
+			}
 			return Delete();
 		}
 
@@ -320,26 +438,51 @@ namespace Welririx.Inventory.MaterialsManagement
 			return SetReceivedStatus();
 		}
 
-		/// <summary>Returns a received quantity to the vendor.</summary>
+		/// <summary>
+		/// Returns a received quantity to the vendor.
+		/// </summary>
 		public Result ReturnToVendorTransaction(double quantityReturned)
 		{
 			QuantityReceived = Math.Max(0, QuantityReceived - quantityReturned);
 			return SetReceivedStatus();
 		}
 
+		/// <summary>
+		/// Sets the delivery's status from what was received, then its line's status from its
+		/// deliveries.
+		/// </summary>
 		private Result SetReceivedStatus()
 		{
-			if (QuantityReceived >= PartsOrdered) DeliveryStatus = PurchaseOrderStatus.Complete;
-			else if (DeliveryStatus == PurchaseOrderStatus.Complete) DeliveryStatus = PurchaseOrderStatus.Open;
-			Result res = Update();
-			var line = (PurchaseOrderLineItem)PurchaseOrderLineItem;
+			Result res = Result.Success;
+			if (QuantityReceived >= PartsOrdered)
+			{
+				DeliveryStatus = PurchaseOrderStatus.Complete;
+			}
+			else if (DeliveryStatus == PurchaseOrderStatus.Complete)
+			{
+				DeliveryStatus = PurchaseOrderStatus.Open;
+			}
+			res += Update();
+
+			PurchaseOrderLineItem line = (PurchaseOrderLineItem)PurchaseOrderLineItem;
 			res += line.LoadByKey();
-			line.LineItemStatus = (line.PurchaseOrderDeliveries.All(d => d.DeliveryStatus == PurchaseOrderStatus.Complete) ? PurchaseOrderStatus.Complete : PurchaseOrderStatus.Open).ToString();
-			return res + line.UpdatePurchaseOrderLineItem();
+			PurchaseOrderStatus lineStatus = PurchaseOrderStatus.Complete;
+			foreach (PurchaseOrderDelivery delivery in line.PurchaseOrderDeliveries)
+			{
+				if (delivery.DeliveryStatus != PurchaseOrderStatus.Complete)
+				{
+					lineStatus = PurchaseOrderStatus.Open;
+				}
+			}
+			line.LineItemStatus = lineStatus.ToString();
+			res += line.UpdatePurchaseOrderLineItem();
+			return res;
 		}
 	}
 
-	/// <summary>Ties a requisition line to a delivery.</summary>
+	/// <summary>
+	/// Ties a requisition line to a delivery.
+	/// </summary>
 	public class PurchaseOrderRequest : BusinessComponent, IPurchaseOrderRequest
 	{
 		public int PurchaseOrderRequestKey { get; set; }
@@ -354,33 +497,58 @@ namespace Welririx.Inventory.MaterialsManagement
 			Clear();
 		}
 
-		/// <summary>Loads the request of this delivery and requisition line.</summary>
+		/// <summary>
+		/// Loads the request of this delivery and requisition line.
+		/// </summary>
 		public override Result LoadByKey()
 		{
 			return LoadWhere(true, "PurchaseOrderDelivery", PurchaseOrderDelivery.PurchaseOrderDeliveryKey, "RequisitionLine", RequisitionLine.LineItemSingleKey);
 		}
 
-		/// <summary>Ties the requisition line to the delivery; a line already tied to it is refused with code 6011.</summary>
+		/// <summary>
+		/// Ties the requisition line to the delivery; a line already tied to it is refused with
+		/// code 6011.
+		/// </summary>
 		public Result AddPurchaseOrderRequest()
 		{
-			var existing = new PurchaseOrderRequest();
+			PurchaseOrderRequest existing = new PurchaseOrderRequest();
 			existing.PurchaseOrderDelivery.PurchaseOrderDeliveryKey = PurchaseOrderDelivery.PurchaseOrderDeliveryKey;
 			existing.RequisitionLine.LineItemSingleKey = RequisitionLine.LineItemSingleKey;
 			if (!existing.LoadByKey().IsNoDataFound)
+			{
 				return new Result(this, 6011, ResultSeverity.Error, "Requisition line " + RequisitionLine.LineItemSingleKey + " is already on this delivery.");
+			}
 			return Insert();
 		}
 
-		public Result UpdatePurchaseOrderRequest() { return Update(); }
-		public Result DeletePurchaseOrderRequest() { return Delete(); }
+		/// <summary>
+		/// Stores the request's fields.
+		/// </summary>
+		public Result UpdatePurchaseOrderRequest()
+		{
+			return Update();
+		}
+
+		/// <summary>
+		/// Deletes the request.
+		/// </summary>
+		public Result DeletePurchaseOrderRequest()
+		{
+			return Delete();
+		}
 	}
 
+	/// <summary>
+	/// A requisition, the owner of requisition lines.
+	/// </summary>
 	public class Requisition : BusinessComponent
 	{
 		public int RequisitionKey { get; set; }
-		public string Description { get; set; }
 	}
 
+	/// <summary>
+	/// A requisition line: a part requested, the quantity and what is already ordered.
+	/// </summary>
 	public class LineItemSingle : BusinessComponent, ILineItemSingle
 	{
 		public int LineItemSingleKey { get; set; }
@@ -401,40 +569,85 @@ namespace Welririx.Inventory.MaterialsManagement
 			Clear();
 		}
 
-		protected override string[] IDFields { get { return new[] { "Requisition", "LineItem" }; } }
+		protected override string[] IDFields
+		{
+			get { return new string[] { "Requisition", "LineItem" }; }
+		}
 
-		internal Result UpdateQuantityOrdered() { return Update(); }
+		/// <summary>
+		/// Stores the line's ordered quantity.
+		/// </summary>
+		internal Result UpdateQuantityOrdered()
+		{
+			return Update();
+		}
 	}
 	#endregion
 
-	/// <summary>Rules the components share.</summary>
+	#region Rules
+	/// <summary>
+	/// Rules the components share.
+	/// </summary>
 	internal static class ComponentRules
 	{
-		/// <summary>A load that found nothing becomes an error naming what is unknown.</summary>
+		/// <summary>
+		/// A load that found nothing becomes an error naming what is unknown.
+		/// </summary>
 		internal static Result Known(object sender, Result load, string what)
 		{
-			return load.IsNoDataFound ? new Result(sender, 0, ResultSeverity.Error, "Unknown " + what + ".") : load;
+			if (load.IsNoDataFound)
+			{
+				return new Result(sender, 0, ResultSeverity.Error, "Unknown " + what + ".");
+			}
+			return load;
 		}
 
-		/// <summary>The next number of a column among the rows of one parent.</summary>
+		/// <summary>
+		/// The next number of a column among the rows of one parent.
+		/// </summary>
 		internal static int NextNumber(string table, string column, string parentColumn, int parentKey)
 		{
-			return Converter.CastToInt(Welririx.Core.Data.Database.Query("SELECT MAX([" + column + "]) FROM [" + table + "] WHERE [" + parentColumn + "] = @p0", parentKey).Rows[0][0]) + 1;
+			string sql = "SELECT MAX([" + column + "]) FROM [" + table + "] WHERE [" + parentColumn + "] = @p0";
+			return Converter.CastToInt(Welririx.Core.Data.Database.Query(sql, parentKey).Rows[0][0]) + 1;
+		}
+	}
+	#endregion
+
+	#region Collections
+	/// <summary>
+	/// The line items of a purchase order.
+	/// </summary>
+	public class PurchaseOrderLineItemCollection : ComponentCollection<PurchaseOrderLineItem>
+	{
+		public PurchaseOrderLineItemCollection(BusinessComponent owner) : base(owner)
+		{
 		}
 	}
 
-	#region Collections
-	public class PurchaseOrderLineItemCollection : ComponentCollection<PurchaseOrderLineItem>
-	{
-		public PurchaseOrderLineItemCollection(BusinessComponent owner) : base(owner) { }
-	}
-
+	/// <summary>
+	/// The deliveries of a purchase order or of a line item.
+	/// </summary>
 	public class PurchaseOrderDeliveryCollection : ComponentCollection<PurchaseOrderDelivery>
 	{
-		public PurchaseOrderDeliveryCollection(BusinessComponent owner) : base(owner) { }
-		/// <summary>Makes every delivery active (Open).</summary>
-		public Result ActivateDeliveries() { return SetStatus(PurchaseOrderStatus.Open); }
-		public Result CancelDeliveries() { return SetStatus(PurchaseOrderStatus.Cancelled); }
+		public PurchaseOrderDeliveryCollection(BusinessComponent owner) : base(owner)
+		{
+		}
+
+		/// <summary>
+		/// Makes every delivery active (Open).
+		/// </summary>
+		public Result ActivateDeliveries()
+		{
+			return SetStatus(PurchaseOrderStatus.Open);
+		}
+
+		/// <summary>
+		/// Cancels every delivery.
+		/// </summary>
+		public Result CancelDeliveries()
+		{
+			return SetStatus(PurchaseOrderStatus.Cancelled);
+		}
 
 		private Result SetStatus(PurchaseOrderStatus status)
 		{
@@ -448,15 +661,25 @@ namespace Welririx.Inventory.MaterialsManagement
 		}
 	}
 
+	/// <summary>
+	/// The purchase requests of a delivery.
+	/// </summary>
 	public class PurchaseOrderRequestCollection : ComponentCollection<PurchaseOrderRequest>
 	{
-		public PurchaseOrderRequestCollection(BusinessComponent owner) : base(owner) { }
+		public PurchaseOrderRequestCollection(BusinessComponent owner) : base(owner)
+		{
+		}
 	}
 
-	/// <summary>Requisition lines gathered by the Purchase Manager.</summary>
+	/// <summary>
+	/// Requisition lines gathered by the Purchase Manager.
+	/// </summary>
 	public class LineItemSingleCollection : ComponentCollection<LineItemSingle>, ILineItemSingleCollection
 	{
-		public Result Add(ILineItemSingle line) { return base.Add((LineItemSingle)line); }
+		public Result Add(ILineItemSingle line)
+		{
+			return base.Add((LineItemSingle)line);
+		}
 	}
 	#endregion
 }

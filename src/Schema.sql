@@ -4,7 +4,6 @@ CREATE TABLE PurchaseOrder (
   PurchaseOrderKey INTEGER PRIMARY KEY AUTOINCREMENT,
   Vendor INTEGER,
   POStatus TEXT,
-  OrderDate DATETIME,
   NeedByDate DATETIME,
   Description TEXT,
   Comments TEXT
@@ -42,8 +41,7 @@ CREATE TABLE PurchaseOrderRequest (
   RequestedQuantity REAL
 );
 CREATE TABLE Requisition (
-  RequisitionKey INTEGER PRIMARY KEY AUTOINCREMENT,
-  Description TEXT
+  RequisitionKey INTEGER PRIMARY KEY AUTOINCREMENT
 );
 CREATE TABLE LineItemSingle (
   LineItemSingleKey INTEGER PRIMARY KEY AUTOINCREMENT,

@@ -23,7 +23,6 @@ namespace Welririx.UI.Web
 	{
 		public string Kind = "popup";
 		public string Moniker, Url, Title;
-		public int Width, Height;
 		public object[] Args;
 		public VisualApplet Applet;
 		public Control Root;
@@ -38,10 +37,10 @@ namespace Welririx.UI.Web
 		internal object CloseCallback;
 		internal object[] CloseValues;
 
-		internal Result Request(string url, string kind, int width, int height, string title)
+		internal Result Request(string url, string kind, string title)
 		{
-			if (Container != null && Container.Windows.Contains(this)) return Container.OpenOwnWindow(this, url, kind, width, height, title);
-			Url = url; Kind = kind; Width = width; Height = height; Title = title; PageRequested = true;
+			if (Container != null && Container.Windows.Contains(this)) return Container.OpenOwnWindow(this, url, kind, title);
+			Url = url; Kind = kind; Title = title; PageRequested = true;
 			return Result.Success;
 		}
 
@@ -57,7 +56,7 @@ namespace Welririx.UI.Web
 		public Result LastResult { get; private set; }
 		public AppletWindow Top { get { return Windows.LastOrDefault(); } }
 
-		internal void Log(AppletWindow w, string text) { Messages.Add(text); }
+		internal void Log(string text) { Messages.Add(text); }
 		internal void CloseAll() { Windows.Clear(); }
 
 		#region Actions
@@ -150,11 +149,11 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>Another window of an applet already shown (a modal page the applet serves itself).</summary>
-		internal Result OpenOwnWindow(AppletWindow opener, string url, string kind, int width, int height, string title)
+		internal Result OpenOwnWindow(AppletWindow opener, string url, string kind, string title)
 		{
 			var w = new AppletWindow { Container = this, Applet = opener.Applet, Moniker = opener.Moniker, Args = new object[0], Opener = opener };
 			w.Page = new AppletPage { Window = w };
-			w.Request(url, kind, width, height, title);
+			w.Request(url, kind, title);
 			w.Applet.Window = w;
 			Windows.Add(w);
 			w.Root = ViewLoader.Load(url);

@@ -24,7 +24,7 @@ namespace Welririx.UI.Web
 
 		public Result AddCommand(Command command)
 		{
-			Window.Container.Log(Window, command.ToString());
+			Window.Container.Log(command.ToString());
 			return command.Run(Window);
 		}
 	}
@@ -94,9 +94,9 @@ namespace Welririx.UI.Web
 		#endregion
 
 		#region Windows and child applets
-		protected Result SetViewPage(string url) { return Window.Request(url, "top", 0, 0, null); }
-		protected Result OpenWindow(string url, int width, int height) { return Window.Request(url, "window", width, height, null); }
-		protected Result OpenModalWindow(string url, int width, int height, string title) { return Window.Request(url, "modal", width, height, title); }
+		protected Result SetViewPage(string url) { return Window.Request(url, "top", null); }
+		protected Result OpenWindow(string url, int width, int height) { return Window.Request(url, "window", null); }
+		protected Result OpenModalWindow(string url, int width, int height, string title) { return Window.Request(url, "modal", title); }
 		protected Result ReturnToHomePage() { Container.CloseAll(); return Result.Success; }
 
 		protected Result CallChildApplet(string moniker, EventDelegate callback, params object[] args)
@@ -123,11 +123,11 @@ namespace Welririx.UI.Web
 		{
 			var box = new CmdShowMessageBox(text, type, callback);
 			if (callback != null) Window.MessageBox = box;
-			Container.Log(Window, box.ToString());
+			Container.Log(box.ToString());
 			return Result.Success;
 		}
 
-		protected void OpenErrorBox(Exception e) { Container.Log(Window, "error box \"" + e.Message + "\""); }
+		protected void OpenErrorBox(Exception e) { Container.Log("error box \"" + e.Message + "\""); }
 		#endregion
 
 		#region Controls
@@ -368,7 +368,7 @@ namespace Welririx.Search
 		protected Result InitView(bool modal, string pageUrl) { return InitView(modal, false, pageUrl); }
 		protected Result InitView(bool modal, bool singleSelect, string pageUrl)
 		{
-			return Window.Request(pageUrl, modal ? "modal" : "top", 0, 0, DefaultTitle);
+			return Window.Request(pageUrl, modal ? "modal" : "top", DefaultTitle);
 		}
 
 		protected Grid ResultsGrid { get { return AllControls(Window.Root).OfType<Grid>().FirstOrDefault(g => g.DataField == null); } }

@@ -38,8 +38,7 @@ namespace Welririx.UI.Web.Controls
 	{
 		public string Text { get; private set; }
 		public string Value { get; private set; }
-		public string ImageUrl { get; private set; }
-		public DropDownItem(string text, string value, string imageUrl) { Text = text; Value = value; ImageUrl = imageUrl; }
+		public DropDownItem(string text, string value, string imageUrl) { Text = text; Value = value; }
 	}
 
 	public class DropDownBox : Control, IValueControl
@@ -51,8 +50,6 @@ namespace Welririx.UI.Web.Controls
 		public string DataType { get; set; }
 		public bool Required { get; set; }
 		public string ValidationMessage { get; set; }
-		/// <summary>Change rule raised when the selection changes.</summary>
-		public string ChangeRule { get; set; }
 		private string m_Value;
 		/// <summary>The selected value; the first item's until one is chosen.</summary>
 		public string Value
@@ -99,10 +96,9 @@ namespace Welririx.UI.Web.Controls
 	public class MenuCommand
 	{
 		public string Text { get; private set; }
-		public string ServerRuleName { get; private set; }
 		public string ServerRuleParameter { get; set; }
 		public int ViewAccessId { get; set; }
-		public MenuCommand(string text, string serverRuleName) { Text = text; ServerRuleName = serverRuleName; }
+		public MenuCommand(string text, string serverRuleName) { Text = text; }
 	}
 
 	public class NavigationItem : Control

@@ -125,7 +125,6 @@ namespace Welririx.Core.Data
 	public class IDOperativeByCommonID : DBOperative
 	{
 		private static readonly string[] m_Ops = { "=", "<>", ">", ">=", "<", "<=" };
-		public string ProductFamily { get; private set; }
 		public string CommonID { get; private set; }
 		public ComparisonOperator Operator { get; private set; }
 		public object Value { get; private set; }
@@ -134,7 +133,7 @@ namespace Welririx.Core.Data
 
 		public IDOperativeByCommonID(string productFamily, string commonId)
 		{
-			ProductFamily = productFamily; CommonID = commonId;
+			CommonID = commonId;
 		}
 
 		public IDOperativeByCommonID(string productFamily, string commonId, ComparisonOperator op, object value)

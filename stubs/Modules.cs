@@ -17,7 +17,6 @@ namespace Welririx.Resources
 	{
 		public int VendorKey { get; set; }
 		public string VendorNumber { get; set; }
-		public string Name { get; set; }
 		protected override string[] IDFields { get { return new[] { "VendorNumber" }; } }
 	}
 
@@ -31,7 +30,6 @@ namespace Welririx.Resources
 	{
 		public int ManufacturerKey { get; set; }
 		public string Code { get; set; }
-		public string Name { get; set; }
 		protected override string[] IDFields { get { return new[] { "Code" }; } }
 	}
 }

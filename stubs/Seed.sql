@@ -3,15 +3,15 @@
 INSERT INTO sqlite_sequence (name, seq) VALUES ('Vendor', 1), ('Manufacturer', 1), ('PartCatalog', 1), ('VendorCatalog', 1),
   ('ManufacturerCatalog', 1), ('Requisition', 1), ('LineItemSingle', 1), ('PurchaseOrder', 1), ('PurchaseOrderLineItem', 1),
   ('PurchaseOrderDelivery', 1), ('PurchaseOrderRequest', 1);
-INSERT INTO Vendor (VendorNumber, Name) VALUES ('V100', 'Acme Supply'), ('V200', 'Baker Industrial');
-INSERT INTO Manufacturer (Code, Name) VALUES ('M10', 'Northwind Tools');
+INSERT INTO Vendor (VendorNumber) VALUES ('V100'), ('V200');
+INSERT INTO Manufacturer (Code) VALUES ('M10');
 INSERT INTO UnitOfMeasure (Code, Description) VALUES ('EA', 'Each'), ('BOX', 'Box'), ('CS', 'Case');
 INSERT INTO PartCatalog (PartNumber, IsDeleted, Description, StockUnitOfMeasure) VALUES
   ('P-100', 0, 'Hex bolt 10 mm', 'EA'), ('P-200', 0, 'Safety gloves', 'BOX'), ('P-300', 1, 'Old gasket', 'EA');
 INSERT INTO VendorCatalog (VendorPartNumber, Vendor, IsDeleted, PurchaseUnitOfMeasure, QuantityPerUnitOfPurchase) VALUES
   ('AC-100', 2, 0, 'BOX', 50), ('AC-200', 2, 0, 'CS', 12);
 INSERT INTO ManufacturerCatalog (ManufacturerPartNumber) VALUES ('NW-100');
-INSERT INTO Requisition (Description) VALUES ('Workshop supplies'), ('Office supplies');
+INSERT INTO Requisition (RequisitionKey) VALUES (2), (3);
 -- Requisition lines: status A/O/E and request type P are still to order; the others are kept out by a filter.
 INSERT INTO LineItemSingle (Requisition, LineItem, Status, RequestType, ItemType, StockArea, PartCatalog, Description, Quantity, QuantityOrdered, NeedDate) VALUES
   (2, 1, 'A', 'P', 'I', 'MAIN', 2, 'Hex bolt 10 mm', 12, 5, '2026-03-01 00:00:00'),

@@ -36,11 +36,11 @@ namespace Purchasing.Tests
 			Host.Delete("grdDeliveries", 1);
 			Host.Click("OnDeletePODelivery");
 			Assert.Contains(Host.Messages, m => m.Contains("This delivery has purchase requests and cannot be deleted."));
-			Database.Execute("UPDATE PurchaseOrderDelivery SET QuantityReceived = 1 WHERE PurchaseOrderDeliveryKey = 3");
+			Database.Execute("UPDATE PurchaseOrderDelivery SET QuantityReceived = @p0 WHERE PurchaseOrderDeliveryKey = @p1", 1, 3);
 			Host.Delete("grdDeliveries", 2);
 			Host.Click("OnDeletePODelivery");
 			Assert.Contains(Host.Messages, m => m.Contains("This delivery has received quantities and cannot be deleted."));
-			Database.Execute("UPDATE PurchaseOrderDelivery SET QuantityReceived = 0");
+			Database.Execute("UPDATE PurchaseOrderDelivery SET QuantityReceived = @p0", 0);
 			Host.Delete("grdDeliveries", 2);
 			Host.Click("OnDeletePODelivery");
 			Assert.Equal(new object[] { 2 }, Keys("grdDeliveries"));

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Welririx.Core.Data;
+using Welririx.Inventory.MaterialsManagement;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 
@@ -33,6 +35,21 @@ namespace Purchasing.Tests
 		}
 
 		protected Grid Grid(string id) { return Control<Grid>(id); }
+
+		protected string Text(string id) { return Control<EditBox>(id).Text; }
+
+		/// <summary>The titles of the top window's group boxes (the contact boxes).</summary>
+		protected IEnumerable<string> GroupBoxTitles() { return VisualApplet.AllControls(Host.Top.Root).OfType<GroupBox>().Select(g => g.GroupBoxTitle); }
+
+		/// <summary>A new order for the vendor, with the status and need-by date given.</summary>
+		protected static PurchaseOrder NewOrder(string vendor, PurchaseOrderStatus status = default(PurchaseOrderStatus), string needBy = null)
+		{
+			var po = new PurchaseOrder { POStatus = status };
+			if (needBy != null) po.NeedByDate = DateTime.Parse(needBy);
+			po.Vendor.VendorNumber = vendor;
+			po.AddPurchaseOrder();
+			return po;
+		}
 
 		/// <summary>The viewer on a new order for V100 made from requisition line 2 (7 to order), with this node shown.</summary>
 		protected void ViewerShowing(string nodeId)

@@ -13,15 +13,10 @@ namespace Purchasing.Tests
 		/// <summary>The viewer on a new order for V100, on its line items tab.</summary>
 		private void Viewer(string vendor = "V100")
 		{
-			var po = new PurchaseOrder();
-			po.Vendor.VendorNumber = vendor;
-			po.AddPurchaseOrder();
-			m_Order = po.PurchaseOrderKey;
+			m_Order = NewOrder(vendor).PurchaseOrderKey;
 			Host.Open(MM + "PurchaseOrderInfoViewerApplet", m_Order);
 			Host.Click("tpPurchaseOrder:OnClickLineItemsTab", "tabLineItems");
 		}
-
-		private string Text(string id) { return Control<EditBox>(id).Text; }
 
 		[Fact]
 		public void AddLineFillsPartUnitAndVendorPartThenSaves()
@@ -81,7 +76,7 @@ namespace Purchasing.Tests
 		public void VendorPartNeedsAVendorOnTheOrder()
 		{
 			Viewer("V100");
-			Database.Execute("UPDATE PurchaseOrder SET Vendor = NULL");
+			Database.Execute("UPDATE PurchaseOrder SET Vendor = @p0", System.DBNull.Value);
 			Host.Click("OnCreateLineItem");
 			Host.Set("ebVendorPart", "AC-100");
 			Host.Click("OnChangeVendorPart");

@@ -28,11 +28,11 @@ namespace Purchasing.Tests
 
 			Assert.IsType<PurchaseOrderInfoViewerApplet>(Host.Top.Applet);
 			Assert.Equal("2", Control<EditBox>("ebPurchaseOrderKey").Text);
-			Assert.Equal("O", Database.Query("SELECT POStatus FROM PurchaseOrder WHERE PurchaseOrderKey = 2").Rows[0][0]);
+			Assert.Equal("O", Database.Query("SELECT POStatus FROM PurchaseOrder WHERE PurchaseOrderKey = @p0", 2).Rows[0][0]);
 			// Line 2: 12 requested, 5 ordered before -> 7 more; line 3: 4.
-			Assert.Equal(new[] { 7.0, 4.0 }, Database.Query("SELECT QuantityOrdered FROM PurchaseOrderLineItem WHERE PurchaseOrder = 2 ORDER BY POLineNumber").Rows.Cast<System.Data.DataRow>().Select(r => System.Convert.ToDouble(r[0])));
-			Assert.Equal(7.0, Scalar("SELECT PartsOrdered FROM PurchaseOrderDelivery d JOIN PurchaseOrderRequest r ON r.PurchaseOrderDelivery = d.PurchaseOrderDeliveryKey WHERE r.RequisitionLine = 2"));
-			Assert.Equal(12.0, Scalar("SELECT QuantityOrdered FROM LineItemSingle WHERE LineItemSingleKey = 2"));
+			Assert.Equal(new[] { 7.0, 4.0 }, Database.Query("SELECT QuantityOrdered FROM PurchaseOrderLineItem WHERE PurchaseOrder = @p0 ORDER BY POLineNumber", 2).Rows.Cast<System.Data.DataRow>().Select(r => System.Convert.ToDouble(r[0])));
+			Assert.Equal(7.0, Scalar("SELECT PartsOrdered FROM PurchaseOrderDelivery d JOIN PurchaseOrderRequest r ON r.PurchaseOrderDelivery = d.PurchaseOrderDeliveryKey WHERE r.RequisitionLine = @p0", 2));
+			Assert.Equal(12.0, Scalar("SELECT QuantityOrdered FROM LineItemSingle WHERE LineItemSingleKey = @p0", 2));
 
 			Host.Close();
 			Host.Click("PerformSearch");
@@ -52,9 +52,7 @@ namespace Purchasing.Tests
 		[Fact]
 		public void ExistingOrderIsPickedInSelectModeAndTakesTheLines()
 		{
-			var po = new PurchaseOrder { POStatus = PurchaseOrderStatus.Approved };
-			po.Vendor.VendorNumber = "V200";
-			po.AddPurchaseOrder();
+			PurchaseOrder po = NewOrder("V200", PurchaseOrderStatus.Approved);
 
 			SearchAndSelect(3);
 			Host.Click("AddExistingPO");
@@ -95,8 +93,7 @@ namespace Purchasing.Tests
 		public void OrderCreatedFromTheMenuGoesHomeAndOpensTheViewer()
 		{
 			Host.Open(MM + "CreatePurchaseOrderApplet");
-			Assert.Equal(new[] { "Vendor Contact", "P.O. Contact", "Invoice Contact" },
-				VisualAppletControls().OfType<GroupBox>().Select(g => g.GroupBoxTitle));
+			Assert.Equal(new[] { "Vendor Contact", "P.O. Contact", "Invoice Contact" }, GroupBoxTitles());
 			Host.Click("OnClickSave");
 			Assert.Equal("Required", Control<EditBox>("ebVendor").ValidationMessage);
 			Assert.Equal(0, Scalar("SELECT COUNT(*) FROM PurchaseOrder"));
@@ -108,11 +105,6 @@ namespace Purchasing.Tests
 			Assert.Single(Host.Windows);
 			Assert.IsType<PurchaseOrderInfoViewerApplet>(Host.Top.Applet);
 			Assert.Equal("V200", Control<EditBox>("ebVendor").Text);
-		}
-
-		private System.Collections.Generic.IEnumerable<System.Web.UI.Control> VisualAppletControls()
-		{
-			return Welririx.UI.Web.VisualApplet.AllControls(Host.Top.Root);
 		}
 	}
 }

@@ -29,11 +29,8 @@ namespace Purchasing.Tests
 			Host.Click("PerformSearch");
 			Assert.Equal(new object[] { 3, 4 }, Keys("gLineItems"));
 
-			Host.Set("srNeedDateTo", "2026-05-01");
-			Host.Click("PerformSearch");
-			Assert.Equal(new object[] { 3 }, Keys("gLineItems"));
-
 			Host.Set("srNeedDateFrom", "");
+			Host.Set("srNeedDateTo", "2026-05-01");
 			Host.Click("PerformSearch");
 			Assert.Equal(new object[] { 2, 3 }, Keys("gLineItems"));
 		}

@@ -11,9 +11,7 @@ namespace Purchasing.Tests
 		/// <summary>An order for V100 holding requisition lines 2 (7 to order) and 3 (4 to order).</summary>
 		private static int OrderWithLines()
 		{
-			var po = new PurchaseOrder();
-			po.Vendor.VendorNumber = "V100";
-			po.AddPurchaseOrder();
+			PurchaseOrder po = NewOrder("V100");
 			var lines = new LineItemSingleCollection();
 			foreach (int key in new[] { 2, 3 })
 			{
@@ -22,11 +20,9 @@ namespace Purchasing.Tests
 				lines.Add(line);
 			}
 			po.AddRequisitionLineItem(lines);
-			Database.Execute("UPDATE PurchaseOrderLineItem SET UnitCost = 2.5");
+			Database.Execute("UPDATE PurchaseOrderLineItem SET UnitCost = @p0", 2.5);
 			return po.PurchaseOrderKey;
 		}
-
-		private string Text(string id) { return Control<EditBox>(id).Text; }
 
 		[Fact]
 		public void OpensOnTheOrderWithItsTotalAndContacts()
@@ -35,8 +31,7 @@ namespace Purchasing.Tests
 			Assert.True(Host.Open(MM + "PurchaseOrderInfoViewerApplet", key).IsSuccess);
 			Assert.Equal("27.5", Text("ebPOTotalCost"));
 			Assert.Equal("V100", Text("ebVendor"));
-			Assert.Equal(new[] { "Vendor Contact", "P.O. Contact", "Invoice Contact" },
-				Welririx.UI.Web.VisualApplet.AllControls(Host.Top.Root).OfType<GroupBox>().Select(g => g.GroupBoxTitle));
+			Assert.Equal(new[] { "Vendor Contact", "P.O. Contact", "Invoice Contact" }, GroupBoxTitles());
 
 			Assert.Contains("Not a valid PurchaseOrderKey", Host.Open(MM + "PurchaseOrderInfoViewerApplet", 1).Message);
 			Assert.Single(Host.Windows);
@@ -46,9 +41,7 @@ namespace Purchasing.Tests
 		public void TabsUpdateAndNextRecord()
 		{
 			int key = OrderWithLines();
-			var other = new PurchaseOrder();
-			other.Vendor.VendorNumber = "V200";
-			other.AddPurchaseOrder();
+			PurchaseOrder other = NewOrder("V200");
 			Host.Open(MM + "PurchaseOrderInfoViewerApplet", key);
 
 			Host.Set("ebDescription", "Urgent");

@@ -54,14 +54,14 @@ namespace Purchasing.Tests
 		public void ModifyShowsAClosedLinesStatusThenDelete()
 		{
 			ViewerShowing("PurchaseOrderDelivery_2_2");
-			Database.Execute("UPDATE LineItemSingle SET Status = 'L' WHERE LineItemSingleKey = 2");
+			Database.Execute("UPDATE LineItemSingle SET Status = @p0 WHERE LineItemSingleKey = @p1", "L", 2);
 			Host.Click("OnEditPORequest", "2-2");
 			Assert.Equal("Modify Purchase Request", Host.Top.Title);
 			Assert.Equal("CLOSED", Control<EditBox>("ebRequestStatus").Text);
 			Assert.Equal("1", Control<EditBox>("ebRequestLineNumber").Text);
 			Host.Close();
 
-			Database.Execute("UPDATE LineItemSingle SET Status = 'A', RequestType = 'M' WHERE LineItemSingleKey = 2");
+			Database.Execute("UPDATE LineItemSingle SET Status = @p0, RequestType = @p1 WHERE LineItemSingleKey = @p2", "A", "M", 2);
 			Host.Click("OnEditPORequest", "2-2");
 			Host.Set("ebRequestedQuantity", "5");
 			Host.Click("OnClickSave");

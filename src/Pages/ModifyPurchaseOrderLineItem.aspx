@@ -1,5 +1,5 @@
 <%@ Page Language="C#" %>
-<wx:DropDownBox id="ddItemType" runat="server" DataField="PurchaseOrderLineItem.LineItemType" ChangeRule="OnChangeItemType" />
+<wx:DropDownBox id="ddItemType" runat="server" DataField="PurchaseOrderLineItem.LineItemType" />
 <wx:EditBox id="ebPartNumber" runat="server" DataField="PurchaseOrderLineItem.PartCatalog.PartNumber" />
 <wx:EditBox id="ebDescription" runat="server" DataField="PurchaseOrderLineItem.Description" />
 <wx:EditBox id="ebVendorPartNumber" runat="server" DataField="PurchaseOrderLineItem.PartCatalog.StockUnitOfMeasure.Code" />

@@ -2,7 +2,6 @@
 <wx:EditBox id="ebPurchaseOrderKey" runat="server" DataField="PurchaseOrder.PurchaseOrderKey" />
 <wx:EditBox id="ebVendor" runat="server" DataField="PurchaseOrder.Vendor.VendorNumber" Required="true" />
 <wx:DropDownBox id="ddPOStatus" runat="server" DataField="PurchaseOrder.POStatus" />
-<wx:EditBox id="ebOrderDate" runat="server" DataField="PurchaseOrder.OrderDate" DataType="date" />
 <wx:EditBox id="ebNeedByDate" runat="server" DataField="PurchaseOrder.NeedByDate" DataType="date" />
 <wx:EditBox id="ebDescription" runat="server" DataField="PurchaseOrder.Description" />
 <wx:UserControlContainer id="uccVendorContact" runat="server" Src="Contact.ascx" />

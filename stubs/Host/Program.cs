@@ -15,7 +15,7 @@ namespace Welririx.Host
 			string line;
 			while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
 			{
-				if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
+				if (line.Trim().Length == 0) continue;
 				Console.WriteLine("> " + line.Trim());
 				Console.Write(container.Execute(line));
 			}
