@@ -634,28 +634,36 @@ namespace Welririx.Inventory.MaterialsManagement
 		}
 
 		/// <summary>
-		/// Makes every delivery active (Open).
+		/// Makes the Draft deliveries active (Open).
 		/// </summary>
 		public Result ActivateDeliveries()
 		{
-			return SetStatus(PurchaseOrderStatus.Open);
+			return SetStatus(PurchaseOrderStatus.Open, PurchaseOrderStatus.Draft);
 		}
 
 		/// <summary>
-		/// Cancels every delivery.
+		/// Cancels the Draft and Open deliveries.
 		/// </summary>
 		public Result CancelDeliveries()
 		{
-			return SetStatus(PurchaseOrderStatus.Cancelled);
+			return SetStatus(PurchaseOrderStatus.Cancelled, PurchaseOrderStatus.Draft, PurchaseOrderStatus.Open);
 		}
 
-		private Result SetStatus(PurchaseOrderStatus status)
+		/// <summary>
+		/// Gives the stored deliveries that are in one of the statuses from the new status; the
+		/// others, and what was received, stay as stored.
+		/// </summary>
+		private Result SetStatus(PurchaseOrderStatus status, params PurchaseOrderStatus[] from)
 		{
 			Result res = Result.Success;
+			res += Load();
 			foreach (PurchaseOrderDelivery delivery in this)
 			{
-				delivery.DeliveryStatus = status;
-				res += delivery.UpdatePurchaseOrderDelivery();
+				if (Array.IndexOf(from, delivery.DeliveryStatus) >= 0)
+				{
+					delivery.DeliveryStatus = status;
+					res += delivery.UpdatePurchaseOrderDelivery();
+				}
 			}
 			return res;
 		}

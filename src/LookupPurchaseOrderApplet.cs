@@ -492,8 +492,6 @@ namespace Welririx.Inventory.MaterialsManagement
                         }
                         else
                         {
-                            // A status not listed in the switch keeps an empty value and is still
-                            // added, so a new enum member shows up with no filter code.
                             string sValue = "";
                             switch (eStatus)
                             {
@@ -502,6 +500,9 @@ namespace Welririx.Inventory.MaterialsManagement
                                     break;
                                 case PurchaseOrderStatus.Cancelled:
                                     sValue = Converter.CastToString('C');
+                                    break;
+                                case PurchaseOrderStatus.Complete:
+                                    sValue = Converter.CastToString('M');
                                     break;
                                 case PurchaseOrderStatus.Closed:
                                     // Closed uses 'L', not 'C', because 'C' is already taken by

@@ -223,7 +223,7 @@ namespace Welririx.Inventory.MaterialsManagement
 				IPurchaseOrderDelivery delivery = CompList.GetById<IPurchaseOrderDelivery>(m_PURCHASEORDERDELIVERY);
 				var ebTotalQuantity = FindControl<EditBox>("ebTotalQuantity");
 				if(ebTotalQuantity != null)
-					ebTotalQuantity.Text = delivery.QuantityReceived.ToString("F2");
+					ebTotalQuantity.Text = delivery.PartsOrdered.ToString("F2");
 				
 				var ebQtyReceived = FindControl<EditBox>("ebQtyReceived");
 				if(ebQtyReceived != null)
@@ -1307,6 +1307,7 @@ namespace Welririx.Inventory.MaterialsManagement
 
 			if (comp != null)
 			{
+				res += LoadPurchaseOrderLineItem();
 				res += comp.PurchaseOrderDeliveries.ActivateDeliveries();			
 				
 				if (res.IsSuccess)
@@ -1362,6 +1363,7 @@ namespace Welririx.Inventory.MaterialsManagement
 
 			if (comp != null)
 			{
+				res += LoadPurchaseOrderLineItem();
 				res += comp.PurchaseOrderDeliveries.CancelDeliveries();			
 				
 				if (res.IsSuccess)
@@ -1877,11 +1879,11 @@ namespace Welririx.Inventory.MaterialsManagement
 					node.NodeId = PURCHASEORDER_NODE_TYPE.PurchaseOrderDelivery + "_" + p_objPODelivery.PurchaseOrderLineItem.PurchaseOrderLineItemKey + "_" + p_objPODelivery.PurchaseOrderDeliveryKey;
 					node.NodeText = sNodeText;	
 					node.ParentNodeId = m_SelectedNode.ParentNodeId;
-					// Registered line items get no receive menu. Nonstocked items get the part
-					// wording, and every other type gets the service wording.
+					// Registered line items get no receive menu. Item lines get the part wording,
+					// and every other type gets the service wording.
 					if (p_objPODelivery.PurchaseOrderLineItem.LineItemType != PurchaseOrderItemType.Registered)
 					{						
-						MenuSecondOption = p_objPODelivery.PurchaseOrderLineItem.LineItemType == PurchaseOrderItemType.Nonstocked ? this.LoadLocalString("ReceiveDeliveryPart") : this.LoadLocalString("ReceiveDeliveryService");
+						MenuSecondOption = p_objPODelivery.PurchaseOrderLineItem.LineItemType == PurchaseOrderItemType.Item ? this.LoadLocalString("ReceiveDeliveryPart") : this.LoadLocalString("ReceiveDeliveryService");
 						res += this.AddCodeNode(node, MenuSecondOption, string.Empty, p_sIconURL);
 					}
 					else

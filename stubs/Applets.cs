@@ -317,6 +317,19 @@ namespace Welririx.UI.Web
 		public virtual Result InfoNextButtonClicked(object key, bool windowClosed) { return ShowRecord(key); }
 		public virtual Result InfoPreviousButtonClicked(object key, bool windowClosed) { return ShowRecord(key); }
 
+		/// <summary>The navigation bar's next button: hands the viewer the next record's key, or "" when there is none.</summary>
+		public Result InfoNextButtonClicked() { return InfoNextButtonClicked(AdjacentKey(">", ""), false); }
+		public Result InfoPreviousButtonClicked() { return InfoPreviousButtonClicked(AdjacentKey("<", " DESC"), false); }
+
+		/// <summary>The first existing key after (">") or before ("<") the shown record's, in key order.</summary>
+		private object AdjacentKey(string comparison, string order)
+		{
+			BusinessComponent comp = (BusinessComponent)CompList.GetByID(m_ComponentId);
+			System.Data.DataTable keys = Database.Query("SELECT [" + comp.KeyName + "] FROM [" + comp.TableName + "] WHERE [" + comp.KeyName + "] "
+				+ comparison + " @p0 ORDER BY 1" + order + " LIMIT 1", comp.KeyValue);
+			return keys.Rows.Count == 0 ? NullDefault.StringDefault : keys.Rows[0][0];
+		}
+
 		/// <summary>Loads the record with that key and binds the page; a "" key (no record) changes nothing.</summary>
 		private Result ShowRecord(object key)
 		{

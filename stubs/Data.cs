@@ -57,7 +57,7 @@ namespace Welririx.Core.Data
 				var table = new DataTablePager();
 				for (int i = 0; i < reader.FieldCount; i++) table.Columns.Add(reader.GetName(i), typeof(object));
 				while (reader.Read())
-					table.Rows.Add(Enumerable.Range(0, reader.FieldCount).Select(i => FromDb(reader.GetValue(i))).ToArray());
+					table.Rows.Add(Enumerable.Range(0, reader.FieldCount).Select(i => FromDb(reader.GetValue(i) is float ? reader.GetDouble(i) : reader.GetValue(i))).ToArray());
 				return table;
 			}
 		}
@@ -91,10 +91,10 @@ namespace Welririx.Core.Data
 			return cmd;
 		}
 
-		/// <summary>Database form of a value: dates as ISO text, enums and chars as their letter.</summary>
+		/// <summary>Database form of a value: dates as ISO text (an unset one as NULL), enums and chars as their letter.</summary>
 		public static object ToDb(object value)
 		{
-			if (value == null) return DBNull.Value;
+			if (value == null || NullDefault.DateTimeDefault.Equals(value)) return DBNull.Value;
 			if (value is DateTime) return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 			if (value is Enum) return ((char)Convert.ToInt32(value)).ToString();
 			if (value is char) return value.ToString();

@@ -50,17 +50,40 @@ namespace Purchasing.Tests
 		public void ActivateAndCancelTheOrdersOrALinesDeliveries()
 		{
 			ViewerShowing("PurchaseOrderLineItem_2_2");
+			var line = new PurchaseOrderLineItem();
+			line.PurchaseOrder.PurchaseOrderKey = 2;
+			line.AddPurchaseOrderLineItem();
+			var delivery = new PurchaseOrderDelivery();
+			delivery.PurchaseOrder.PurchaseOrderKey = 2;
+			delivery.PurchaseOrderLineItem.PurchaseOrderLineItemKey = line.PurchaseOrderLineItemKey;
+			delivery.PartsOrdered = 1;
+			delivery.AddPurchaseOrderDelivery();
+
+			// Line 1 is shown; the menu of line 2 acts on line 2.
+			Host.Node("trPurchaseOrderTree", "PurchaseOrderLineItem_2_3");
+			Host.Click("OnContextMenuClick", "Activate Deliveries");
+			Assert.Equal("D 0, O 0", Stored());
+			Host.Node("trPurchaseOrderTree", "PurchaseOrderDelivery_2_2");
+			Host.Click("OnContextMenuClick", "Receive Parts");
+			Host.Set("ebQtyReceived", "5");
+			Host.Click("OnReceiptDeliverySave");
+
+			// Activate leaves receipts; cancel leaves a Complete delivery.
 			Host.Click("OnClickActivatePODeliveries");
 			Assert.Contains(Host.Messages, m => m.Contains("The deliveries are active."));
-			Assert.Equal(new[] { "Open" }, Statuses());
+			Assert.Equal("O 5, O 0", Stored());
+			Host.Click("OnContextMenuClick", "Receive Parts");
+			Host.Click("OnReceiptDeliverySave");
 			Host.Click("OnClickCancelPODeliveries");
 			Assert.Contains(Host.Messages, m => m.Contains("The deliveries are cancelled."));
-			Assert.Equal(new[] { "Cancelled" }, Statuses());
+			Assert.Equal("M 7, C 0", Stored());
+		}
 
-			Host.Click("OnContextMenuClick", "Activate Deliveries");
-			Assert.Equal(new[] { "Open" }, Statuses());
-			Host.Click("OnContextMenuClick", "Cancel Deliveries");
-			Assert.Equal(new[] { "Cancelled" }, Statuses());
+		/// <summary>Each delivery's stored status letter and received quantity, in key order.</summary>
+		private static string Stored()
+		{
+			return string.Join(", ", Database.Query("SELECT DeliveryStatus, QuantityReceived FROM PurchaseOrderDelivery ORDER BY PurchaseOrderDeliveryKey").Rows
+				.Cast<System.Data.DataRow>().Select(r => r[0] + " " + r[1]));
 		}
 
 		[Fact]
@@ -68,15 +91,15 @@ namespace Purchasing.Tests
 		{
 			ViewerShowing("PurchaseOrderLineItem_2_2");
 			Host.Node("trPurchaseOrderTree", "PurchaseOrderDelivery_2_2");
-			Host.Click("OnContextMenuClick", "Receive Service");
+			Host.Click("OnContextMenuClick", "Receive Parts");
 			Assert.Equal("Receive Quantity", Host.Top.Title);
-			Assert.Equal(new[] { "0.00", "7.00", "0.00" }, new[] { "ebTotalQuantity", "ebQtyReceived", "ebQtyReturned" }.Select(id => Control<EditBox>(id).Text));
+			Assert.Equal(new[] { "7.00", "7.00", "0.00" }, new[] { "ebTotalQuantity", "ebQtyReceived", "ebQtyReturned" }.Select(id => Control<EditBox>(id).Text));
 			Host.Click("OnReceiptDeliverySave");
 			Assert.Equal("7", Control<EditBox>("ebQuantityReceived").Text);
 			Assert.Equal("Complete", Control<DropDownBox>("ddDeliveryStatus").Value);
 			Assert.Equal("Complete", Database.Query("SELECT LineItemStatus FROM PurchaseOrderLineItem").Rows[0][0]);
 
-			Host.Click("OnContextMenuClick", "Receive Service");
+			Host.Click("OnContextMenuClick", "Receive Parts");
 			Assert.Equal("7.00", Control<EditBox>("ebTotalQuantity").Text);
 			Assert.Equal("0.00", Control<EditBox>("ebQtyReceived").Text);
 			Host.Set("ebQtyReturned", "2.5");

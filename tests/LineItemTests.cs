@@ -62,11 +62,11 @@ namespace Purchasing.Tests
 			Host.Click("OnClickSave");
 			Assert.Equal("Add New Line Item", Host.Top.Title);
 			Host.Set("ebQuantityOrdered", "3");
-			Host.Set("ebUnitCost", "4.5");
+			Host.Set("ebUnitCost", "1.2");
 			Host.Click("OnClickSave");
 
 			Assert.IsType<PurchaseOrderInfoViewerApplet>(Host.Top.Applet);
-			Assert.Equal("13.5", Text("ebPOTotalCost"));
+			Assert.Equal("3.6", Text("ebPOTotalCost"));
 			var row = Database.Query("SELECT POLineNumber, LineItemStatus, UnitOfPurchase, LineItemType FROM PurchaseOrderLineItem WHERE PurchaseOrder = @p0", m_Order).Rows[0];
 			Assert.Equal(new object[] { 1, "Open", "CS", "N" }, row.ItemArray);
 			Assert.Single(Grid("grdLineItems").Rows);

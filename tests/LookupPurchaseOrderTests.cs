@@ -8,19 +8,25 @@ namespace Purchasing.Tests
 	public class LookupPurchaseOrderTests : HostTest
 	{
 		[Fact]
-		public void StatusListAndAStatusFilterTheOrders()
+		public void StatusListAndNeedByFilterTheOrders()
 		{
-			NewOrder("V100", PurchaseOrderStatus.Open);
-			NewOrder("V200", PurchaseOrderStatus.Draft);
+			NewOrder("V100", PurchaseOrderStatus.Open, "2026-03-01");
+			NewOrder("V200", PurchaseOrderStatus.Complete);
 			Host.Open(MM + "LookupPurchaseOrderApplet");
 			var status = Control<DropDownBox>("SearchCombo_ddPurchaseOrderStatus");
 			Assert.Equal("All= ", status.Items[0].Text + "=" + status.Items[0].Value);
-			foreach (string item in new[] { "Approved=A", "Cancelled=C", "Closed=L", "Draft=D", "Open=O", "Submitted=S" })
+			foreach (string item in new[] { "Approved=A", "Cancelled=C", "Closed=L", "Complete=M", "Draft=D", "Open=O", "Submitted=S" })
 				Assert.Contains(item, status.Items.Select(i => i.Text + "=" + i.Value));
 
-			Host.Set("SearchCombo_ddPurchaseOrderStatus", "Draft");
+			Host.Set("SearchCombo_ddPurchaseOrderStatus", "Complete");
 			Host.Click("PerformSearch");
 			Assert.Equal(new object[] { 3 }, Keys("gdPurchaseOrderResults"));
+
+			// An order with no need-by date meets no date bound.
+			Host.Set("SearchCombo_ddPurchaseOrderStatus", "All");
+			Host.Set("ebNeedByTo", "2026-04-01");
+			Host.Click("PerformSearch");
+			Assert.Equal(new object[] { 2 }, Keys("gdPurchaseOrderResults"));
 		}
 
 		[Fact]

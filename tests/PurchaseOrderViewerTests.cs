@@ -56,12 +56,16 @@ namespace Purchasing.Tests
 			Assert.Equal("tabComments", Control<TabPane>("tpPurchaseOrder").CurrentTab.ID);
 			Assert.NotNull(Control<EditBox>("ebComments"));
 
-			Host.Click("InfoNextButtonClicked", "", false);
-			Assert.Equal("tabComments", Control<TabPane>("tpPurchaseOrder").CurrentTab.ID);
-			Host.Click("InfoNextButtonClicked", other.PurchaseOrderKey, false);
+			Host.Click("InfoNextButtonClicked");
 			Assert.Equal("tabPOInformation", Control<TabPane>("tpPurchaseOrder").CurrentTab.ID);
-			Assert.Equal("V200", Text("ebVendor"));
+			Assert.Equal(other.PurchaseOrderKey.ToString(), Text("ebPurchaseOrderKey"));
 			Assert.Equal("0", Text("ebPOTotalCost"));
+			Host.Click("InfoNextButtonClicked");
+			Assert.Equal("V200", Text("ebVendor"));
+			Host.Click("InfoPreviousButtonClicked");
+			Host.Click("InfoPreviousButtonClicked");
+			Assert.Equal(key.ToString(), Text("ebPurchaseOrderKey"));
+			Assert.Equal("27.5", Text("ebPOTotalCost"));
 		}
 
 		[Fact]
@@ -85,7 +89,7 @@ namespace Purchasing.Tests
 			Host.Click("OnExpandNode");
 			TreeNodeWeb delivery = line.Children.Single();
 			Assert.Equal("Delivery 1 (03/01/2026)", delivery.DisplayText);
-			Assert.Equal("Receive Service", delivery.ContextMenu.Single().Text);
+			Assert.Equal("Receive Parts", delivery.ContextMenu.Single().Text);
 
 			Host.Node("trPurchaseOrderTree", delivery.NodeId);
 			Host.Click("OnExpandNode");
