@@ -213,7 +213,8 @@ namespace Welririx.Inventory.MaterialsManagement
 		/// <summary>
 		/// Puts each requisition line's quantity still to order on this order: a line item with the
 		/// line's part, a delivery of that quantity, and a request tying the delivery to the line.
-		/// The requisition line's ordered quantity rises by that quantity.
+		/// The requisition line's ordered quantity rises by that quantity. The first failure ends the
+		/// work and is returned.
 		/// </summary>
 		public Result AddRequisitionLineItem(ILineItemSingleCollection lines)
 		{
@@ -234,6 +235,10 @@ namespace Welririx.Inventory.MaterialsManagement
 				item.QuantityOrdered = quantity;
 				item.UnitOfPurchase.Code = line.PartCatalog.StockUnitOfMeasure.Code;
 				res += item.AddPurchaseOrderLineItem();
+				if (!res.IsSuccess)
+				{
+					return res;
+				}
 
 				PurchaseOrderDelivery delivery = new PurchaseOrderDelivery();
 				delivery.PurchaseOrder.PurchaseOrderKey = PurchaseOrderKey;
@@ -241,12 +246,20 @@ namespace Welririx.Inventory.MaterialsManagement
 				delivery.PartsOrdered = quantity;
 				delivery.PromiseDate = line.NeedDate;
 				res += delivery.AddPurchaseOrderDelivery();
+				if (!res.IsSuccess)
+				{
+					return res;
+				}
 
 				PurchaseOrderRequest request = new PurchaseOrderRequest();
 				request.PurchaseOrderDelivery.PurchaseOrderDeliveryKey = delivery.PurchaseOrderDeliveryKey;
 				request.RequisitionLine.LineItemSingleKey = line.LineItemSingleKey;
 				request.RequestedQuantity = quantity;
 				res += request.AddPurchaseOrderRequest();
+				if (!res.IsSuccess)
+				{
+					return res;
+				}
 
 				line.QuantityOrdered += quantity;
 				res += line.UpdateQuantityOrdered();
@@ -345,7 +358,8 @@ namespace Welririx.Inventory.MaterialsManagement
 		}
 
 		/// <summary>
-		/// Takes the part, manufacturer and vendor part by what was typed; an unknown one fails.
+		/// Takes the part, manufacturer and vendor part by what was typed; an unknown one fails,
+		/// and a blank manufacturer or vendor part is cleared.
 		/// </summary>
 		private Result LoadCatalogs()
 		{
@@ -359,12 +373,20 @@ namespace Welririx.Inventory.MaterialsManagement
 			{
 				res += ComponentRules.Known(this, Manufacturer.LoadByID(), "manufacturer " + Manufacturer.Code);
 			}
+			else
+			{
+				res += ((BusinessComponent)Manufacturer).Clear();
+			}
 			if (VendorPartCatalog.VendorPartNumber.Length > 0)
 			{
 				res += PurchaseOrder.LoadByKey();
 				VendorPartCatalog.Vendor.VendorKey = PurchaseOrder.Vendor.VendorKey;
 				VendorPartCatalog.IsDeleted = 0;
 				res += ComponentRules.Known(this, VendorPartCatalog.LoadByID(), "vendor part " + VendorPartCatalog.VendorPartNumber);
+			}
+			else
+			{
+				res += ((BusinessComponent)VendorPartCatalog).Clear();
 			}
 			return res;
 		}
@@ -511,22 +533,43 @@ namespace Welririx.Inventory.MaterialsManagement
 		/// </summary>
 		public Result AddPurchaseOrderRequest()
 		{
-			PurchaseOrderRequest existing = new PurchaseOrderRequest();
-			existing.PurchaseOrderDelivery.PurchaseOrderDeliveryKey = PurchaseOrderDelivery.PurchaseOrderDeliveryKey;
-			existing.RequisitionLine.LineItemSingleKey = RequisitionLine.LineItemSingleKey;
-			if (!existing.LoadByKey().IsNoDataFound)
+			Result res = Result.Success;
+			res += RefuseDuplicate();
+			if (res.IsSuccess)
 			{
-				return new Result(this, 6011, ResultSeverity.Error, "Requisition line " + RequisitionLine.LineItemSingleKey + " is already on this delivery.");
+				res += Insert();
 			}
-			return Insert();
+			return res;
 		}
 
 		/// <summary>
-		/// Stores the request's fields.
+		/// Stores the request's fields; a requisition line that another request of the delivery
+		/// has is refused with code 6011.
 		/// </summary>
 		public Result UpdatePurchaseOrderRequest()
 		{
-			return Update();
+			Result res = Result.Success;
+			res += RefuseDuplicate();
+			if (res.IsSuccess)
+			{
+				res += Update();
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// Fails with code 6011 when another request ties the same requisition line to the delivery.
+		/// </summary>
+		private Result RefuseDuplicate()
+		{
+			PurchaseOrderRequest existing = new PurchaseOrderRequest();
+			existing.PurchaseOrderDelivery.PurchaseOrderDeliveryKey = PurchaseOrderDelivery.PurchaseOrderDeliveryKey;
+			existing.RequisitionLine.LineItemSingleKey = RequisitionLine.LineItemSingleKey;
+			if (!existing.LoadByKey().IsNoDataFound && existing.PurchaseOrderRequestKey != PurchaseOrderRequestKey)
+			{
+				return new Result(this, 6011, ResultSeverity.Error, "Requisition line " + RequisitionLine.LineItemSingleKey + " is already on this delivery.");
+			}
+			return Result.Success;
 		}
 
 		/// <summary>

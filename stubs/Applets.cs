@@ -220,14 +220,14 @@ namespace Welririx.UI.Web
 			grid.Bind(items.Select(item => (Func<string, object>)(path => Resolve(item, path))).ToList());
 		}
 
-		/// <summary>Shows the components' current values in the bound controls that nobody changed since.</summary>
+		/// <summary>Shows the components' current values in the bound controls that nobody changed since; a marked one keeps what was typed.</summary>
 		internal void RefreshBound()
 		{
 			var onPage = new HashSet<Control>(AllControls(Window.Root));
 			foreach (var bound in m_Bound.ToList())
 			{
 				IValueControl vc = (IValueControl)bound.Key;
-				if (vc.Value == bound.Value && onPage.Contains(bound.Key) && Display(Resolve(vc.DataField)) != vc.Value) Bind(bound.Key);
+				if (vc.Value == bound.Value && vc.ValidationMessage == null && onPage.Contains(bound.Key) && Display(Resolve(vc.DataField)) != vc.Value) Bind(bound.Key);
 			}
 		}
 

@@ -133,11 +133,13 @@ namespace Welririx.Core
 		public static LocalStrings Strings { get { return m_Strings; } }
 		public static EnumerationsConfiguration EnumerationsConfig { get { return m_Enums; } }
 
-		/// <summary>Creates the component whose class's full name is the moniker; null when none.</summary>
+		/// <summary>Creates the component whose class's full name is the moniker, from its defaults; null when none.</summary>
 		public static object NewComponent(string moniker, UserPrincipal user)
 		{
 			Type type = FindType(moniker);
-			return type == null ? null : Activator.CreateInstance(type);
+			object component = type == null ? null : Activator.CreateInstance(type);
+			if (component is Business.BusinessComponent) ((Business.BusinessComponent)component).Clear();
+			return component;
 		}
 
 		/// <summary>Finds a type by its full name in the product's assemblies.</summary>

@@ -70,6 +70,17 @@ namespace Purchasing.Tests
 			var row = Database.Query("SELECT POLineNumber, LineItemStatus, UnitOfPurchase, LineItemType FROM PurchaseOrderLineItem WHERE PurchaseOrder = @p0", m_Order).Rows[0];
 			Assert.Equal(new object[] { 1, "Open", "CS", "N" }, row.ItemArray);
 			Assert.Single(Grid("grdLineItems").Rows);
+
+			// A line with no part.
+			Host.Click("OnCreateLineItem");
+			Host.Set("ddItemType", "Nonstocked");
+			Host.Click("OnChangeItemType");
+			Host.Set("ebDescription", "Freight charge");
+			Host.Set("ebQuantityOrdered", "2");
+			Host.Set("ebUnitCost", "10");
+			Host.Click("OnClickSave");
+			Assert.Equal("23.6", Text("ebPOTotalCost"));
+			Assert.Equal("", Grid("grdLineItems").Rows[1].Cells["PartCatalog.PartNumber"].Value);
 		}
 
 		[Fact]
@@ -97,6 +108,8 @@ namespace Purchasing.Tests
 			Viewer();
 			Host.Click("OnCreateLineItem");
 			Host.Set("ebPartNumber", "P-100");
+			Host.Set("ebManufacturer", "M10");
+			Host.Set("ebVendorPart", "AC-100");
 			Host.Set("ebQuantityOrdered", "2");
 			Host.Set("ebUnitCost", "1");
 			Host.Click("OnClickSave");
@@ -105,9 +118,21 @@ namespace Purchasing.Tests
 			Host.Click("OnEditLineItem", key);
 			Assert.Equal("Modify Line Item", Host.Top.Title);
 			Assert.Equal("2", Text("ebQuantityOrdered"));
+			Assert.Equal("M10", Text("ebManufacturer"));
+			Host.Set("ebQuantityOrdered", "abc");
+			Host.Click("OnClickSave");
+			Host.Click("OnClickSave");
+			Assert.Equal("Modify Line Item", Host.Top.Title);
+			Assert.Equal("abc", Text("ebQuantityOrdered"));
+			Assert.Equal("Not a valid double", Control<EditBox>("ebQuantityOrdered").ValidationMessage);
 			Host.Set("ebQuantityOrdered", "6");
+			Host.Set("ebManufacturer", "");
+			Host.Set("ebVendorPart", "");
 			Host.Click("OnClickSave");
 			Assert.Equal("6", Text("ebPOTotalCost"));
+			Host.Click("OnEditLineItem", key);
+			Assert.Equal(new[] { "", "" }, new[] { Text("ebManufacturer"), Text("ebVendorPart") });
+			Host.Close();
 
 			var delivery = new PurchaseOrderDelivery();
 			delivery.PurchaseOrderLineItem.PurchaseOrderLineItemKey = key;

@@ -37,6 +37,15 @@ namespace Purchasing.Tests
 			Host.Close();
 			Host.Click("PerformSearch");
 			Assert.Equal(new object[] { 4 }, Keys("gLineItems"));
+
+			// A line whose part is gone stops the order at its line item.
+			Database.Execute("UPDATE LineItemSingle SET PartCatalog = @p0 WHERE LineItemSingleKey = @p1", 4, 4);
+			Host.Select("gLineItems", 1);
+			Host.Click("CreateNewPO");
+			Host.Set("ebVendor", "V100");
+			Host.Click("OnClickSave");
+			Assert.Equal(2.0, Scalar("SELECT COUNT(*) FROM PurchaseOrderDelivery"));
+			Assert.Equal(0.0, Scalar("SELECT QuantityOrdered FROM LineItemSingle WHERE LineItemSingleKey = @p0", 4));
 		}
 
 		[Fact]

@@ -36,6 +36,15 @@ namespace Purchasing.Tests
 
 			Attach(3, 1);
 			Assert.Contains(Host.Messages, m => m.Contains("This requisition line is already attached to the delivery."));
+			Host.Close();
+
+			// Moving the first request onto requisition 3 line 1 would make a second one.
+			Host.Click("OnEditPORequest", "2-2");
+			Host.Set("ebPORequestNo", "3");
+			Host.Click("OnClickSave");
+			Assert.Contains("This requisition line is already attached to the delivery.", Host.Messages.Single());
+			Host.Close();
+			Assert.Equal(new object[] { "2-2", "2-6" }, Keys("grdRequests"));
 		}
 
 		[Fact]
@@ -47,7 +56,7 @@ namespace Purchasing.Tests
 			Host.Select("gResults", 1);
 			Host.Click("OnOK");
 			Assert.Equal("EA", Control<EditBox>("ebRequestedQtyUOM").Text);
-			Assert.Equal("EA", Control<EditBox>("ebQtyReceived").Text);
+			Assert.Equal("EA", Control<EditBox>("ebQtyReceivedUOM").Text);
 		}
 
 		[Fact]
@@ -63,6 +72,11 @@ namespace Purchasing.Tests
 
 			Database.Execute("UPDATE LineItemSingle SET Status = @p0, RequestType = @p1 WHERE LineItemSingleKey = @p2", "A", "M", 2);
 			Host.Click("OnEditPORequest", "2-2");
+			Host.Set("ebPORequestNo", "");
+			Host.Click("OnClickSave");
+			Assert.Equal("", Text("ebPORequestNo"));
+			Assert.Equal("Required", Control<EditBox>("ebPORequestNo").ValidationMessage);
+			Host.Set("ebPORequestNo", "2");
 			Host.Set("ebRequestedQuantity", "5");
 			Host.Click("OnClickSave");
 			Assert.Equal(5.0, System.Convert.ToDouble(Grid("grdRequests").Rows[0].Cells["RequestedQuantity"].Value));

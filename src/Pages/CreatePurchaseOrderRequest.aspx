@@ -4,4 +4,4 @@
 <wx:EditBox id="ebRequestStatus" runat="server" />
 <wx:EditBox id="ebRequestedQuantity" runat="server" DataField="PurchaseOrderRequest.RequestedQuantity" DataType="double" />
 <wx:EditBox id="ebRequestedQtyUOM" runat="server" SearchField="UnitOfMeasure.Code" />
-<wx:EditBox id="ebQtyReceived" runat="server" SearchField="UnitOfMeasure.Code" />
+<wx:EditBox id="ebQtyReceivedUOM" runat="server" SearchField="UnitOfMeasure.Code" />
