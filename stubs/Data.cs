@@ -57,7 +57,7 @@ namespace Welririx.Core.Data
 				var table = new DataTablePager();
 				for (int i = 0; i < reader.FieldCount; i++) table.Columns.Add(reader.GetName(i), typeof(object));
 				while (reader.Read())
-					table.Rows.Add(Enumerable.Range(0, reader.FieldCount).Select(i => FromDb(reader.GetValue(i) is float ? reader.GetDouble(i) : reader.GetValue(i))).ToArray());
+					table.Rows.Add(Enumerable.Range(0, reader.FieldCount).Select(i => FromDb(reader, i)).ToArray());
 				return table;
 			}
 		}
@@ -103,9 +103,11 @@ namespace Welririx.Core.Data
 			return value;
 		}
 
-		/// <summary>Value as stored: whole numbers that fit come back as boxed int.</summary>
-		public static object FromDb(object value)
+		/// <summary>A cell as stored: whole numbers that fit come back as boxed int, REAL ones (handed out as float) as the stored double.</summary>
+		private static object FromDb(SqliteDataReader reader, int i)
 		{
+			object value = reader.GetValue(i);
+			if (value is float) return reader.GetDouble(i);
 			if (value is long && (long)value <= int.MaxValue && (long)value >= int.MinValue) return (int)(long)value;
 			return value;
 		}
