@@ -42,8 +42,10 @@ namespace Welririx.UI.Web
 		#region Members
 		internal AppletWindow Window;
 		private readonly Dictionary<string, object> m_State = new Dictionary<string, object>();
-		/// <summary>The text each bound control showed when it was last bound.</summary>
+		/// <summary>The text each bound control showed when it was last bound or stored.</summary>
 		private readonly Dictionary<Control, string> m_Bound = new Dictionary<Control, string>();
+		/// <summary>Its component's value, as text, at that time.</summary>
+		private readonly Dictionary<Control, string> m_BoundSource = new Dictionary<Control, string>();
 		private readonly CompList m_CompList = new CompList();
 		private readonly UserPrincipal m_User = new UserPrincipal();
 		private readonly VContext m_VContext = new VContext();
@@ -199,6 +201,7 @@ namespace Welririx.UI.Web
 					vc.Value = Display(value);
 					vc.ValidationMessage = null;
 					m_Bound[c] = vc.Value;
+					m_BoundSource[c] = vc.Value;
 				}
 				Grid grid = c as Grid;
 				if (grid != null && grid.DataField != null)
@@ -220,14 +223,15 @@ namespace Welririx.UI.Web
 			grid.Bind(items.Select(item => (Func<string, object>)(path => Resolve(item, path))).ToList());
 		}
 
-		/// <summary>Shows the components' current values in the bound controls that nobody changed since; a marked one keeps what was typed.</summary>
+		/// <summary>Shows the components' current values in the bound controls; a marked one keeps what was typed while its component's value is unchanged.</summary>
 		internal void RefreshBound()
 		{
 			var onPage = new HashSet<Control>(AllControls(Window.Root));
 			foreach (var bound in m_Bound.ToList())
 			{
 				IValueControl vc = (IValueControl)bound.Key;
-				if (vc.Value == bound.Value && vc.ValidationMessage == null && onPage.Contains(bound.Key) && Display(Resolve(vc.DataField)) != vc.Value) Bind(bound.Key);
+				string now = Display(Resolve(vc.DataField));
+				if (onPage.Contains(bound.Key) && (now != m_BoundSource[bound.Key] || vc.Value == bound.Value && vc.ValidationMessage == null && now != vc.Value)) Bind(bound.Key);
 			}
 		}
 
@@ -246,6 +250,7 @@ namespace Welririx.UI.Web
 				{
 					if (prop != null && prop.CanWrite) prop.SetValue(owner, Converter.ChangeType(vc.Value, prop.PropertyType), null);
 					m_Bound[bound.Key] = vc.Value;
+					m_BoundSource[bound.Key] = Display(Resolve(vc.DataField));
 				}
 				catch (FormatException) { }
 			}

@@ -30,7 +30,16 @@ namespace Purchasing.Tests
 			Assert.Empty(Host.Messages);
 			Host.Close();
 
-			Attach(3, 1);
+			// A line picked after a refused save reaches its box and the save attaches it.
+			Host.Click("OnCreatePORequest");
+			Host.Set("ebPORequestNo", "");
+			Host.Click("OnClickSave");
+			Assert.Equal("Required", Control<EditBox>("ebPORequestNo").ValidationMessage);
+			Host.Click("OnClickRequisitionPopup");
+			Host.Close(3, 1);
+			Assert.Equal("3", Text("ebPORequestNo"));
+			Host.Set("ebRequestedQuantity", "2.5");
+			Host.Click("OnClickSave");
 			Assert.IsType<PurchaseOrderInfoViewerApplet>(Host.Top.Applet);
 			Assert.Equal(new object[] { "2-2", "2-6" }, Keys("grdRequests"));
 
