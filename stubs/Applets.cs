@@ -229,9 +229,10 @@ namespace Welririx.UI.Web
 			var onPage = new HashSet<Control>(AllControls(Window.Root));
 			foreach (var bound in m_Bound.ToList())
 			{
+				if (!onPage.Contains(bound.Key)) continue;
 				IValueControl vc = (IValueControl)bound.Key;
 				string now = Display(Resolve(vc.DataField));
-				if (onPage.Contains(bound.Key) && (now != m_BoundSource[bound.Key] || vc.Value == bound.Value && vc.ValidationMessage == null && now != vc.Value)) Bind(bound.Key);
+				if (now != m_BoundSource[bound.Key] || vc.Value == bound.Value && vc.ValidationMessage == null && now != vc.Value) Bind(bound.Key);
 			}
 		}
 
