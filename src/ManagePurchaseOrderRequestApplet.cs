@@ -410,12 +410,12 @@ namespace Welririx.Inventory.MaterialsManagement
             if (p_objUOMCode != null && p_objUOMCode.Length > 0)
             {
                 // Only the first returned value is used, as the grid state. The selected key is
-                // written to both UOM fields so received quantity shares the requested unit.
+                // written to both UOM fields so the received unit matches the requested unit.
                 GridState selected = p_objUOMCode[0] as GridState;
                 if (selected != null && selected.SelectedRows.Count > 0)
                 {
                     mResult += SetControlValueContaining("ebRequestedQtyUOM", selected.SelectedKey);
-                    mResult += SetControlValueContaining("ebQtyReceived", selected.SelectedKey);
+                    mResult += SetControlValueContaining("ebQtyReceivedUOM", selected.SelectedKey);
                     mResult += Page.AddCommand(new CmdSetFocus("ebRequestedQtyUOM"));
                 }
             }

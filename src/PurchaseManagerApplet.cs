@@ -111,15 +111,16 @@ namespace Welririx.Inventory.MaterialsManagement
                 //First TextBox is for lessthan values
                 if (((TextBox)NeedDateRange.Items[0]).Text != "")
                 {
-                    // DateTime.Parse throws on text that is not a date, and nothing here catches
-                    // it.
-                    NeedDateLesserValue = DateTime.Parse(((TextBox)NeedDateRange.Items[0]).Text);
+                    // Text that is not a date stops the search with an error.
+                    if (!DateTime.TryParse(((TextBox)NeedDateRange.Items[0]).Text, out NeedDateLesserValue))
+                        return new Result(this, 0, ResultSeverity.Error, "Not a valid need date in PerformSearch().");
                 }
 
                 //Second TextBox is for greaterthan values
                 if (((TextBox)NeedDateRange.Items[1]).Text != "")
                 {
-                    NeedDateGreaterValue = DateTime.Parse(((TextBox)NeedDateRange.Items[1]).Text);
+                    if (!DateTime.TryParse(((TextBox)NeedDateRange.Items[1]).Text, out NeedDateGreaterValue))
+                        return new Result(this, 0, ResultSeverity.Error, "Not a valid need date in PerformSearch().");
                 }
             }
             target = "LineItemSingle.NeedDate";

@@ -33,6 +33,10 @@ namespace Purchasing.Tests
 			Host.Set("srNeedDateTo", "2026-05-01");
 			Host.Click("PerformSearch");
 			Assert.Equal(new object[] { 2, 3 }, Keys("gLineItems"));
+
+			Host.Set("srNeedDateTo", "abc");
+			Assert.False(Host.Click("PerformSearch").IsSuccess);
+			Assert.Equal(new object[] { 2, 3 }, Keys("gLineItems"));
 		}
 	}
 }
